@@ -1,0 +1,1774 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Text;
+using System.Windows.Forms;
+using Aspose.Email.Formats.Mbox;
+using Aspose.Email.Mail;
+using Aspose.Email.Outlook;
+using Aspose.Email.Outlook.Pst;
+using Aspose.Email.Printing;
+using Domino;
+using iTextSharp.text.pdf;
+using NReco.PdfGenerator;
+using SautinSoft.UseOffice;
+
+namespace NorreRen
+{
+    public partial class frmMainControl : System.Windows.Forms.Form
+    {
+        public void ReadFolderStructure(Int32 iSavingType, FolderInfo folderInfo, PersonalStorage pst, FolderInfo folderInfo_Write, string folderPath, string strTreePath, string strCurrentFolder)
+        {
+            try
+            {
+                bool LotusGemDomino = false;
+                string GemDominoExportFile = string.Empty;
+                MboxrdStorageWriter oMboxWriter = null;
+                // technical folder name, needed to be created in PST
+                string strFolderTechnicalName = folderInfo.DisplayName;
+                if (strFolderTechnicalName.Length == 0)
+                    strFolderTechnicalName = StringTable.Get(697);
+
+                if (strCurrentFolder.Length > 0)
+                    strCurrentFolder += @"\";
+                strCurrentFolder += strFolderTechnicalName;
+                string strCurrentFolder_Short = strCurrentFolder;
+                if (strCurrentFolder_Short.Length > 40)
+                {
+                    strCurrentFolder_Short = strCurrentFolder_Short.Remove(0, strCurrentFolder_Short.Length - 40);
+                    strCurrentFolder_Short = StringTable.Get(7462) + strCurrentFolder_Short;
+                }
+                strLastFolderName = strCurrentFolder_Short;
+                string strMessageCount = strFolderTechnicalName + StringTable.Get(3268) + folderInfo.ContentCount + StringTable.Get(3271);
+                strTreePath += @"\" + strMessageCount;
+                bool blRecordFolder = false;
+                for (Int32 i = 0; i <= ListSelectedPath.Count - 1; i++)
+                {
+                    blRecordFolder = ListSelectedPath[i].ToLower().Contains(strTreePath.ToLower());
+                    if (blRecordFolder)
+                        break;
+                }
+
+                // create folder structure (if chosen MessageStore, or if MessageStore contain subfolder) in new pst file ---------------------------------------
+                if (iSavingType == 0)
+                {
+                    if (blRecordFolder)
+                    {
+                        if (blSaveFolderStructure)
+                        {
+                            try
+                            {
+                                folderInfo_Write = folderInfo_Root;
+                                string strCurrentFolder_ForStructure = strCurrentFolder;
+                                Int32 intBackSlashPosition = 1;
+                                while (intBackSlashPosition != -1)
+                                {
+                                    intBackSlashPosition = strCurrentFolder_ForStructure.IndexOf('\\');
+                                    if (intBackSlashPosition != -1)
+                                    {
+                                        string strParentFolderName = strCurrentFolder_ForStructure.Substring(0, intBackSlashPosition);
+                                        FolderInfo existPath = folderInfo_Write.GetSubFolder(strParentFolderName);
+                                        if (existPath == null)
+                                            folderInfo_Write = folderInfo_Write.AddSubFolder(strParentFolderName);
+                                        else
+                                            folderInfo_Write = existPath;
+                                        strCurrentFolder_ForStructure = strCurrentFolder_ForStructure.Remove(0, intBackSlashPosition + 1);
+                                    }
+                                    else
+                                    {
+                                        var existFolder = folderInfo_Write.GetSubFolder(strCurrentFolder_ForStructure);
+                                        if (existFolder == null)
+                                        {
+                                            if (folderInfo.ContainerClass.StartsWith(StringTable.Get(18)))
+                                            {
+                                                var newFolder = folderInfo_Write.AddSubFolder(strCurrentFolder_ForStructure, StringTable.Get(18));
+                                                folderInfo_Write = newFolder;
+                                            }
+                                            else if (folderInfo.ContainerClass == StringTable.Get(109))
+                                            {
+                                                var newFolder = folderInfo_Write.AddSubFolder(strCurrentFolder_ForStructure, StringTable.Get(109));
+                                                folderInfo_Write = newFolder;
+                                            }
+                                            else
+                                            {
+                                                var generalFolder = folderInfo_Write.AddSubFolder(strCurrentFolder_ForStructure);
+                                                folderInfo_Write = generalFolder;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            folderInfo_Write = existFolder;
+                                        }
+                                        break;
+                                    }
+                                }
+                            }
+                            catch
+                            {
+                            }
+                        }
+                        else if (folderInfo.ContainerClass.StartsWith(StringTable.Get(18)))
+                        {
+                            var newFolder = folderInfo_Write.AddSubFolder(strFolderTechnicalName, StringTable.Get(18));
+                            folderInfo_Write = newFolder;
+                        }
+                        else if (folderInfo.ContainerClass == StringTable.Get(109))
+                        {
+                            var newFolder = folderInfo_Write.AddSubFolder(strFolderTechnicalName, StringTable.Get(109));
+                            folderInfo_Write = newFolder;
+                        }
+                        else
+                        {
+                            var generalFolder = folderInfo_Write.AddSubFolder(strFolderTechnicalName);
+                            folderInfo_Write = generalFolder;
+                        }
+                    }
+                }
+
+                // create the folder on disk for file results
+                else
+                {
+                    string strFolderPathNew = strFolderTechnicalName;
+                    folderPath += @"\" + strFolderPathNew;
+                    if (blRecordFolder)
+                    {
+                        try
+                        {
+                            if (iSavingType == 9)
+                            {
+                                if (folderInfo.ContainerClass == StringTable.Get(109))
+                                {
+                                    LotusGemDomino = true;
+                                    GemDominoExportFile = folderPath;
+                                    GemDominoExportFile = GemDominoExportFile.Replace(strCurrentFolder, "");
+                                    GemDominoExportFile = GemDominoExportFile.Remove(GemDominoExportFile.Length - 1, 1);
+                                    GemDominoExportFile += StringTable.Get(7469);
+                                    if (Directory.Exists(GemDominoExportFile))
+                                    {
+                                        for (Int32 i = 1; i <= 199; i++)
+                                        {
+                                            GemDominoExportFile += i.ToString();
+                                            if (!Directory.Exists(GemDominoExportFile))
+                                            {
+                                                break;
+                                            }
+                                        }
+                                    }
+
+                                    if (!Directory.Exists(GemDominoExportFile))
+                                        Directory.CreateDirectory(GemDominoExportFile);
+                                }
+                            }
+                        }
+                        catch
+                        {
+                        }
+
+                        if (!LotusGemDomino)
+                            Directory.CreateDirectory(folderPath);
+                    }
+                }
+
+                // ------------------------------------------------
+                // add all messages for result File (EML, MSG, MBOX, HTML, PDF, DOC, DOCX) and result PST
+                bool blReadingFolder = false;
+                for (Int32 i = 0; i <= ListSelectedPath.Count - 1; i++)
+                {
+                    if (ListSelectedPath[i].ToLower() == strTreePath.ToLower())
+                    {
+                        blReadingFolder = true;
+                        break;
+                    }
+                }
+
+                if (folderInfo.ContentCount > 0)
+                {
+                    if (blReadingFolder)
+                    {
+                        if (iSavingType == 4)
+                        {
+                            if (folderInfo.ContentCount > 0)
+                            {
+                                string strFolderName = string.Empty;
+                                var backslashPosition = folderPath.LastIndexOf('\\');
+                                if (backslashPosition != -1)
+                                    strFolderName = folderPath.Substring(backslashPosition + 1);
+                                var strMboxExportFile = folderPath + StringTable.Get(5405) + strFolderName + StringTable.Get(7488);
+                                oMboxWriter = new MboxrdStorageWriter(strMboxExportFile, false);
+                            }
+                        }
+
+                        int contentCount = folderInfo.ContentCount;
+                        int i = 0;
+                        int messageIndexForResultFile = 0;
+                        while (i < contentCount && blIsSomeProblemOccurred == false && (blDemo == false || messageIndexForResultFile < 25))
+                        {
+                            if (chkReindexPst.Checked)
+                                CheckPstSize(ref folderInfo_Write, strTreePath, strCurrentFolder, folderInfo);
+                            var contents = folderInfo.GetContents(i, 100);
+                            i += 100;
+                            foreach (MessageInfo messageInfo in contents)
+                            {
+                                try
+                                {
+                                    if (blIsSomeProblemOccurred == true)
+                                    {
+                                        break;
+                                    }
+                                    else if (blDemo == true && messageIndexForResultFile >= 25)
+                                    {
+                                        break;
+                                    }
+
+                                    messageIndexForResultFile += 1;
+                                    ProgressbarMinus(messageIndexForResultFile);
+                                    var messageMapi = pst.ExtractMessage(messageInfo);
+                                    var mapiInterpretor = MailMessageInterpretorFactory.Instance.GetIntepretor(messageMapi.MessageClass);
+                                    var msgResult = mapiInterpretor.Interpret(messageMapi);
+
+                                    // for PST
+                                    if (iSavingType == 0)
+                                    {
+                                        try
+                                        {
+                                            folderInfo_Write.AddMessage(messageMapi);
+                                        }
+                                        catch
+                                        {
+                                        }
+                                    }
+
+                                    // ---------------------------------------------
+                                    // for MSG
+                                    else if (iSavingType == 1)
+                                    {
+                                        string strFileName = string.Empty;
+                                        string strFilePath = string.Empty;
+                                        strFileName = AddNameWithNoProblem(msgResult, messageIndexForResultFile);
+                                        strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(7499);
+                                        if (File.Exists(strFilePath))
+                                        {
+                                            strFilePath = string.Empty;
+                                            strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(6644) + messageIndexForResultFile.ToString() + StringTable.Get(7499);
+                                        }
+
+                                        try
+                                        {
+                                            using (var createFile = File.Create(strFilePath))
+                                            {
+                                            }
+                                        }
+                                        catch
+                                        {
+                                        }
+
+                                        if (File.Exists(strFilePath))
+                                            File.Delete(strFilePath);
+                                        else
+                                            // if the file can't be created, use a simpler name
+                                            strFilePath = folderPath + StringTable.Get(5405) + messageIndexForResultFile.ToString() + StringTable.Get(7499);
+
+                                        msgResult.Save(strFilePath, SaveOptions.DefaultMsgUnicode);
+                                    }
+                                    // for HTML / MHTML
+                                    else if (iSavingType == 3)
+                                    {
+                                        if (Process_display_selectedType == 8)
+                                        {
+                                            string strFileName;
+                                            string strFilePath;
+                                            strFileName = string.Empty;
+                                            strFilePath = string.Empty;
+                                            strFileName = AddNameWithNoProblem(msgResult, messageIndexForResultFile);
+                                            strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(7508);
+                                            if (File.Exists(strFilePath))
+                                            {
+                                                strFilePath = string.Empty;
+                                                strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(6644) + messageIndexForResultFile.ToString() + StringTable.Get(7508);
+                                            }
+
+                                            try
+                                            {
+                                                using (var createFile = File.Create(strFilePath))
+                                                {
+                                                }
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            if (File.Exists(strFilePath))
+                                                File.Delete(strFilePath);
+                                            else
+                                                // if the file can't be created, use a simpler name
+                                                strFilePath = folderPath + StringTable.Get(5405) + messageIndexForResultFile.ToString() + StringTable.Get(7508);
+
+                                            msgResult.Save(strFilePath, SaveOptions.DefaultMhtml);
+                                        }
+                                        else
+                                        {
+                                            string strTempFilePath = folderPath + StringTable.Get(7517) + messageIndexForResultFile.ToString() + StringTable.Get(7499);
+                                            msgResult.Save(strTempFilePath, SaveOptions.DefaultMsgUnicode);
+                                            try
+                                            {
+                                                var convertingMessage = MailMessage.Load(strTempFilePath);
+                                                string strFileName;
+                                                string strFilePath;
+                                                strFileName = string.Empty;
+                                                strFilePath = string.Empty;
+                                                strFileName = AddNameWithNoProblem(msgResult, messageIndexForResultFile);
+                                                strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(7526);
+                                                if (File.Exists(strFilePath))
+                                                {
+                                                    strFilePath = string.Empty;
+                                                    strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(6644) + messageIndexForResultFile.ToString() + StringTable.Get(7526);
+                                                }
+
+                                                try
+                                                {
+                                                    using (var createFile = File.Create(strFilePath))
+                                                    {
+                                                    }
+                                                }
+                                                catch
+                                                {
+                                                }
+
+                                                if (File.Exists(strFilePath))
+                                                    File.Delete(strFilePath);
+                                                else
+                                                    // if the file can't be created, use a simpler name
+                                                    strFilePath = folderPath + StringTable.Get(5405) + messageIndexForResultFile.ToString() + StringTable.Get(7526);
+
+                                                convertingMessage.Save(strFilePath, SaveOptions.DefaultHtml);
+                                                if (File.Exists(strTempFilePath))
+                                                    File.Delete(strTempFilePath);
+                                                var messageInBytes = File.ReadAllBytes(strFilePath);
+                                                var oMessageOld = MapiMessage.FromMailMessage(convertingMessage);
+                                                // attachments
+                                                var attach = string.Empty;
+                                                foreach (MapiAttachment oAtt in oMessageOld.Attachments)
+                                                {
+                                                    string fileName = string.Empty;
+                                                    if (oAtt.LongFileName != null)
+                                                        fileName = oAtt.LongFileName;
+                                                    else if (oAtt.DisplayName != null)
+                                                        fileName = oAtt.DisplayName;
+                                                    else if (oAtt.FileName != null)
+                                                        fileName = oAtt.FileName;
+                                                    if (fileName.Length > 0)
+                                                    {
+                                                        attach += fileName;
+                                                        attach += StringTable.Get(7537);
+                                                    }
+                                                }
+                                                // --------------------------------------------
+                                                var fStringToAdd = string.Empty;
+                                                var msgCode = string.Empty;
+                                                try
+                                                {
+                                                    msgCode = convertingMessage.BodyEncoding.ToString();
+                                                }
+                                                catch
+                                                {
+                                                }
+
+                                                fStringToAdd = StringTable.Get(7540) + msgCode + StringTable.Get(7684);
+                                                try
+                                                {
+                                                    if (convertingMessage.Date.ToString().Length > 0)
+                                                        fStringToAdd += StringTable.Get(7715) + convertingMessage.Date.ToString() + StringTable.Get(7736);
+                                                }
+                                                catch
+                                                {
+                                                }
+
+                                                try
+                                                {
+                                                    if (convertingMessage.From.ToString().Length > 0)
+                                                        fStringToAdd += StringTable.Get(7757) + convertingMessage.From.ToString() + StringTable.Get(7736);
+                                                }
+                                                catch
+                                                {
+                                                }
+
+                                                try
+                                                {
+                                                    if (convertingMessage.To.ToString().Length > 0)
+                                                        fStringToAdd += StringTable.Get(7778) + convertingMessage.To.ToString() + StringTable.Get(7736);
+                                                }
+                                                catch
+                                                {
+                                                }
+
+                                                try
+                                                {
+                                                    if (convertingMessage.CC.Count > 0)
+                                                        fStringToAdd += StringTable.Get(7795) + convertingMessage.CC.ToString() + StringTable.Get(7736);
+                                                }
+                                                catch
+                                                {
+                                                }
+
+                                                try
+                                                {
+                                                    if (convertingMessage.Bcc.Count > 0)
+                                                        fStringToAdd += StringTable.Get(7812) + convertingMessage.Bcc.ToString() + StringTable.Get(7736);
+                                                }
+                                                catch
+                                                {
+                                                }
+
+                                                try
+                                                {
+                                                    if (convertingMessage.Subject.ToString().Length > 0)
+                                                        fStringToAdd += StringTable.Get(7831) + convertingMessage.Subject.ToString() + StringTable.Get(7736);
+                                                }
+                                                catch
+                                                {
+                                                }
+
+                                                if (attach.Length > 0)
+                                                    fStringToAdd += StringTable.Get(7858) + attach.ToString() + StringTable.Get(7736);
+
+                                                // ---------------------------------------------
+                                                fStringToAdd += StringTable.Get(7891);
+                                                fStringToAdd += Encoding.UTF8.GetString(messageInBytes);
+                                                fStringToAdd += StringTable.Get(7896);
+                                                File.WriteAllBytes(strFilePath, Encoding.UTF8.GetBytes(fStringToAdd));
+                                            }
+                                            catch
+                                            {
+                                            }
+                                        }
+                                    }
+                                    // for EML
+                                    else if (iSavingType == 2)
+                                    {
+                                        string strFileName = string.Empty;
+                                        string strFilePath = string.Empty;
+                                        strFileName = AddNameWithNoProblem(msgResult, messageIndexForResultFile);
+                                        strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(7925);
+                                        if (File.Exists(strFilePath))
+                                        {
+                                            strFilePath = string.Empty;
+                                            strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(6644) + messageIndexForResultFile.ToString() + StringTable.Get(7925);
+                                        }
+
+                                        try
+                                        {
+                                            using (var createFile = File.Create(strFilePath))
+                                            {
+                                            }
+                                        }
+                                        catch
+                                        {
+                                        }
+
+                                        if (File.Exists(strFilePath))
+                                            File.Delete(strFilePath);
+                                        else
+                                            // if the file can't be created, use a simpler name
+                                            strFilePath = folderPath + StringTable.Get(5405) + messageIndexForResultFile.ToString() + StringTable.Get(7925);
+
+                                        if (Process_display_selectedType == 4)
+                                            strFilePath += StringTable.Get(7934);
+                                        msgResult.Save(strFilePath, SaveOptions.DefaultEml);
+                                    }
+                                    // for MBOX
+                                    else if (iSavingType == 4)
+                                    {
+                                        oMboxWriter.WriteMessage(msgResult);
+                                    }
+                                    // for PDF with embedded attachments
+                                    else if (iSavingType == 5)
+                                    {
+                                        string tmpfTempSaveStringForPdf = folderPath + StringTable.Get(7517) + messageIndexForResultFile.ToString() + StringTable.Get(7499);
+                                        msgResult.Save(tmpfTempSaveStringForPdf, SaveOptions.DefaultMsgUnicode);
+                                        try
+                                        {
+                                            var ConvertingMessageForPDF = MailMessage.Load(tmpfTempSaveStringForPdf);
+                                            string strConvertingMessageForPDF = folderPath + StringTable.Get(7517) + messageIndexForResultFile.ToString() + StringTable.Get(7526);
+                                            ConvertingMessageForPDF.Save(strConvertingMessageForPDF, SaveOptions.DefaultHtml);
+                                            if (File.Exists(tmpfTempSaveStringForPdf))
+                                                File.Delete(tmpfTempSaveStringForPdf);
+                                            var strConvertingMessage = File.ReadAllBytes(strConvertingMessageForPDF);
+                                            var oMessageOld = MapiMessage.FromMailMessage(ConvertingMessageForPDF);
+                                            // attachments
+                                            var attach = string.Empty;
+                                            foreach (MapiAttachment oAtt in oMessageOld.Attachments)
+                                            {
+                                                string fileName = string.Empty;
+                                                if (oAtt.LongFileName != null)
+                                                    fileName = oAtt.LongFileName;
+                                                else if (oAtt.DisplayName != null)
+                                                    fileName = oAtt.DisplayName;
+                                                else if (oAtt.FileName != null)
+                                                    fileName = oAtt.FileName;
+                                                if (fileName.Length > 0)
+                                                {
+                                                    attach += fileName;
+                                                    attach += StringTable.Get(7537);
+                                                }
+                                            }
+                                            // --------------------------------------------
+                                            var fStringToAdd = string.Empty;
+                                            var msgCode = string.Empty;
+                                            try
+                                            {
+                                                msgCode = ConvertingMessageForPDF.BodyEncoding.ToString();
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            fStringToAdd = StringTable.Get(7540) + msgCode + StringTable.Get(7684);
+                                            try
+                                            {
+                                                if (ConvertingMessageForPDF.Date.ToString().Length > 0)
+                                                    fStringToAdd += StringTable.Get(7715) + ConvertingMessageForPDF.Date.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (ConvertingMessageForPDF.From.ToString().Length > 0)
+                                                    fStringToAdd += StringTable.Get(7757) + ConvertingMessageForPDF.From.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (ConvertingMessageForPDF.To.ToString().Length > 0)
+                                                    fStringToAdd += StringTable.Get(7778) + ConvertingMessageForPDF.To.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (ConvertingMessageForPDF.CC.Count > 0)
+                                                    fStringToAdd += StringTable.Get(7795) + ConvertingMessageForPDF.CC.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (ConvertingMessageForPDF.Bcc.Count > 0)
+                                                    fStringToAdd += StringTable.Get(7812) + ConvertingMessageForPDF.Bcc.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (ConvertingMessageForPDF.Subject.ToString().Length > 0)
+                                                    fStringToAdd += StringTable.Get(7831) + ConvertingMessageForPDF.Subject.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            if (attach.Length > 0)
+                                                fStringToAdd += StringTable.Get(7858) + attach.ToString() + StringTable.Get(7736);
+
+                                            // ---------------------------------------------
+                                            fStringToAdd += StringTable.Get(7891);
+                                            fStringToAdd += Encoding.UTF8.GetString(strConvertingMessage);
+                                            fStringToAdd += StringTable.Get(7896);
+                                            File.WriteAllBytes(strConvertingMessageForPDF, Encoding.UTF8.GetBytes(fStringToAdd));
+                                            string strFileName = string.Empty;
+                                            string strFilePath = string.Empty;
+                                            strFileName = AddNameWithNoProblem(ConvertingMessageForPDF, messageIndexForResultFile);
+                                            strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(7937);
+                                            if (File.Exists(strFilePath))
+                                            {
+                                                strFilePath = string.Empty;
+                                                strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(6644) + messageIndexForResultFile.ToString() + StringTable.Get(7937);
+                                            }
+
+                                            try
+                                            {
+                                                using (var createFile = File.Create(strFilePath))
+                                                {
+                                                }
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            if (File.Exists(strFilePath))
+                                                File.Delete(strFilePath);
+                                            else
+                                                // if the file can't be created, use a simpler name
+                                                strFilePath = folderPath + StringTable.Get(5405) + messageIndexForResultFile.ToString() + StringTable.Get(7937);
+
+                                            string strPdfSourcePath = strFilePath;
+                                            if (oMessageOld.Attachments.Count > 0)
+                                                strPdfSourcePath = folderPath + StringTable.Get(5405) + StringTable.Get(7946) + StringTable.Get(7937);
+                                            var htmlToPdf = new HtmlToPdfConverter();
+                                            try
+                                            {
+                                                htmlToPdf.GeneratePdfFromFile(strConvertingMessageForPDF, null, strPdfSourcePath);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            if (!File.Exists(strPdfSourcePath))
+                                            {
+                                                string tmpfTempSave;
+                                                string tmpfTempSaveForPdf;
+                                                tmpfTempSave = Path.GetTempPath();
+                                                tmpfTempSaveForPdf = Path.GetTempPath();
+                                                tmpfTempSaveForPdf = tmpfTempSaveForPdf + StringTable.Get(7946) + StringTable.Get(7937);
+                                                tmpfTempSave = tmpfTempSave + StringTable.Get(7946) + StringTable.Get(7526);
+                                                if (File.Exists(strConvertingMessageForPDF))
+                                                    File.Copy(strConvertingMessageForPDF, tmpfTempSave, true);
+                                                htmlToPdf.GeneratePdfFromFile(tmpfTempSave, null, tmpfTempSaveForPdf);
+                                                if (File.Exists(tmpfTempSaveForPdf))
+                                                    File.Copy(tmpfTempSaveForPdf, strPdfSourcePath, true);
+                                                File.Delete(tmpfTempSave);
+                                                File.Delete(tmpfTempSaveForPdf);
+                                            }
+
+                                            string destinationPdfFilePath = folderPath + StringTable.Get(5405) + StringTable.Get(7955) + StringTable.Get(7937);
+                                            var pdfReader = new PdfReader(strPdfSourcePath);
+                                            var pdfOutputStream = new FileStream(destinationPdfFilePath, FileMode.Create);
+                                            var pdfStamper = new PdfStamper(pdfReader, pdfOutputStream);
+                                            var pdfWriter = pdfStamper.Writer;
+                                            foreach (MapiAttachment oAtt in oMessageOld.Attachments)
+                                            {
+                                                string fileName = string.Empty;
+                                                if (oAtt.LongFileName != null)
+                                                    fileName = oAtt.LongFileName;
+                                                else if (oAtt.DisplayName != null)
+                                                    fileName = oAtt.DisplayName;
+                                                else if (oAtt.FileName != null)
+                                                    fileName = oAtt.FileName;
+                                                try
+                                                {
+                                                    if (fileName != null)
+                                                    {
+                                                        oAtt.Save(folderPath + @"\" + AttachmentFileName(fileName));
+                                                        string File1 = folderPath + @"\" + AttachmentFileName(fileName);
+                                                        var fs = PdfFileSpecification.FileEmbedded(pdfWriter, File1, File1, null);
+                                                        pdfWriter.AddFileAttachment(File1, fs);
+                                                        if (File.Exists(File1))
+                                                            File.Delete(File1);
+                                                    }
+                                                }
+                                                catch
+                                                {
+                                                }
+                                            }
+
+                                            pdfStamper.Close();
+                                            if (File.Exists(destinationPdfFilePath))
+                                            {
+                                                if (oMessageOld.Attachments.Count > 0)
+                                                {
+                                                    if (File.Exists(strPdfSourcePath))
+                                                        File.Delete(strPdfSourcePath);
+                                                    File.Copy(destinationPdfFilePath, strFilePath);
+                                                    File.Delete(destinationPdfFilePath);
+                                                }
+                                                else if (File.Exists(destinationPdfFilePath))
+                                                    File.Delete(destinationPdfFilePath);
+                                            }
+
+                                            if (File.Exists(strConvertingMessageForPDF))
+                                                File.Delete(strConvertingMessageForPDF);
+                                        }
+                                        catch
+                                        {
+                                        }
+                                    }
+                                    // for printed output
+                                    else if (iSavingType == 6)
+                                    {
+                                        string strTempFilePath = folderPath + StringTable.Get(7517) + messageIndexForResultFile.ToString() + StringTable.Get(7925);
+                                        msgResult.Save(strTempFilePath, SaveOptions.DefaultEml);
+                                        try
+                                        {
+                                            var convertingMessage = MailMessage.Load(strTempFilePath);
+                                            string strConvertingMessage = folderPath + StringTable.Get(7517) + messageIndexForResultFile.ToString() + StringTable.Get(7526);
+                                            convertingMessage.Save(strConvertingMessage, SaveOptions.DefaultHtml);
+                                            if (File.Exists(strTempFilePath))
+                                                File.Delete(strTempFilePath);
+                                            var messageInBytes = File.ReadAllBytes(strConvertingMessage);
+                                            var oMessageOld = MapiMessage.FromMailMessage(convertingMessage);
+                                            // attachments
+                                            var attach = string.Empty;
+                                            foreach (MapiAttachment oAtt in oMessageOld.Attachments)
+                                            {
+                                                string fileName = string.Empty;
+                                                string temporaryPath2;
+                                                if (oAtt.LongFileName != null)
+                                                    fileName = oAtt.LongFileName;
+                                                else if (oAtt.DisplayName != null)
+                                                    fileName = oAtt.DisplayName;
+                                                else if (oAtt.FileName != null)
+                                                    fileName = oAtt.FileName;
+                                                fileName = AttachmentFileName(fileName);
+                                                string temporaryPath = folderPath + StringTable.Get(7966);
+                                                if (!Directory.Exists(temporaryPath))
+                                                {
+                                                    DirectoryInfo attachmentFolder = Directory.CreateDirectory(temporaryPath);
+                                                }
+
+                                                temporaryPath2 = temporaryPath + StringTable.Get(5405) + fileName;
+                                                if (File.Exists(temporaryPath2))
+                                                {
+                                                    string addNum = messageIndexForResultFile.ToString() + StringTable.Get(6644) + fileName;
+                                                    fileName = addNum;
+                                                    temporaryPath2 = temporaryPath + StringTable.Get(5405) + fileName;
+                                                }
+
+                                                oAtt.Save(temporaryPath2);
+                                                if (fileName.Length > 0)
+                                                {
+                                                    attach += fileName;
+                                                    attach += StringTable.Get(7537);
+                                                }
+                                            }
+                                            // --------------------------------------------
+                                            var fStringToAdd = string.Empty;
+                                            var msgCode = string.Empty;
+                                            try
+                                            {
+                                                msgCode = StringTable.Get(7989);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            fStringToAdd = StringTable.Get(7540) + msgCode + StringTable.Get(7684);
+                                            try
+                                            {
+                                                if (convertingMessage.Date.ToString().Length > 0)
+                                                    fStringToAdd += StringTable.Get(7715) + convertingMessage.Date.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (convertingMessage.From.ToString().Length > 0)
+                                                    fStringToAdd += StringTable.Get(7757) + convertingMessage.From.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (convertingMessage.To.ToString().Length > 0)
+                                                    fStringToAdd += StringTable.Get(7778) + convertingMessage.To.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (convertingMessage.CC.Count > 0)
+                                                    fStringToAdd += StringTable.Get(7795) + convertingMessage.CC.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (convertingMessage.Bcc.Count > 0)
+                                                    fStringToAdd += StringTable.Get(7812) + convertingMessage.Bcc.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (convertingMessage.Subject.ToString().Length > 0)
+                                                    fStringToAdd += StringTable.Get(7831) + convertingMessage.Subject.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (attach.Length > 0)
+                                                    fStringToAdd += StringTable.Get(7858) + attach.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            // ---------------------------------------------
+                                            fStringToAdd += StringTable.Get(7891);
+                                            fStringToAdd += Encoding.UTF8.GetString(messageInBytes);
+                                            fStringToAdd += StringTable.Get(7896);
+                                            convertingMessage.HtmlBody = fStringToAdd;
+                                            File.WriteAllBytes(strConvertingMessage, Encoding.UTF8.GetBytes(fStringToAdd));
+                                            string strFileName = string.Empty;
+                                            string strFilePath = string.Empty;
+                                            strFileName = AddNameWithNoProblem(convertingMessage, messageIndexForResultFile);
+                                            strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(8000);
+                                            if (File.Exists(strFilePath))
+                                            {
+                                                strFilePath = string.Empty;
+                                                strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(6644) + messageIndexForResultFile.ToString() + StringTable.Get(8000);
+                                            }
+
+                                            try
+                                            {
+                                                using (var createFile = File.Create(strFilePath))
+                                                {
+                                                }
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            if (File.Exists(strFilePath))
+                                                File.Delete(strFilePath);
+                                            else
+                                                // if the file can't be created, use a simpler name
+                                                strFilePath = folderPath + StringTable.Get(5405) + messageIndexForResultFile.ToString() + StringTable.Get(7937);
+                                            var printer = new MailPrinter();
+                                            printer.FormattingFlags = default(MessageFormattingFlags);
+                                            printer.Print(convertingMessage, strFilePath, default(PrintFormat));
+                                            if (File.Exists(strConvertingMessage))
+                                                File.Delete(strConvertingMessage);
+                                        }
+                                        catch
+                                        {
+                                        }
+                                    }
+                                    // for DOC
+                                    else if (iSavingType == 7)
+                                    {
+                                        string strTempFilePath = folderPath + StringTable.Get(7517) + messageIndexForResultFile.ToString() + StringTable.Get(7925);
+                                        msgResult.Save(strTempFilePath, SaveOptions.DefaultEml);
+                                        try
+                                        {
+                                            var convertingMessage = MailMessage.Load(strTempFilePath);
+                                            string strConvertingMessage = folderPath + StringTable.Get(7517) + messageIndexForResultFile.ToString() + StringTable.Get(7526);
+                                            convertingMessage.Save(strConvertingMessage, SaveOptions.DefaultHtml);
+                                            if (File.Exists(strTempFilePath))
+                                                File.Delete(strTempFilePath);
+                                            var messageInBytes = File.ReadAllBytes(strConvertingMessage);
+                                            var oMessageOld = MapiMessage.FromMailMessage(convertingMessage);
+                                            // attachments
+                                            var attach = string.Empty;
+                                            foreach (MapiAttachment oAtt in oMessageOld.Attachments)
+                                            {
+                                                string fileName = string.Empty;
+                                                string temporaryPath2;
+                                                if (oAtt.LongFileName != null)
+                                                    fileName = oAtt.LongFileName;
+                                                else if (oAtt.DisplayName != null)
+                                                    fileName = oAtt.DisplayName;
+                                                else if (oAtt.FileName != null)
+                                                    fileName = oAtt.FileName;
+                                                fileName = AttachmentFileName(fileName);
+                                                string temporaryPath = folderPath + StringTable.Get(7966);
+                                                if (!Directory.Exists(temporaryPath))
+                                                {
+                                                    DirectoryInfo attachmentFolder = Directory.CreateDirectory(temporaryPath);
+                                                }
+
+                                                temporaryPath2 = temporaryPath + StringTable.Get(5405) + fileName;
+                                                if (File.Exists(temporaryPath2))
+                                                {
+                                                    string addNum = messageIndexForResultFile.ToString() + StringTable.Get(6644) + fileName;
+                                                    fileName = addNum;
+                                                    temporaryPath2 = temporaryPath + StringTable.Get(5405) + fileName;
+                                                }
+
+                                                oAtt.Save(temporaryPath2);
+                                                if (fileName.Length > 0)
+                                                {
+                                                    attach += fileName;
+                                                    attach += StringTable.Get(7537);
+                                                }
+                                            }
+                                            // --------------------------------------------
+                                            var fStringToAdd = string.Empty;
+                                            var msgCode = string.Empty;
+                                            try
+                                            {
+                                                msgCode = StringTable.Get(7989);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            fStringToAdd = StringTable.Get(7540) + msgCode + StringTable.Get(7684);
+                                            try
+                                            {
+                                                if (convertingMessage.Date.ToString().Length > 0)
+                                                    fStringToAdd += StringTable.Get(7715) + convertingMessage.Date.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (convertingMessage.From.ToString().Length > 0)
+                                                    fStringToAdd += StringTable.Get(7757) + convertingMessage.From.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (convertingMessage.To.ToString().Length > 0)
+                                                    fStringToAdd += StringTable.Get(7778) + convertingMessage.To.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (convertingMessage.CC.Count > 0)
+                                                    fStringToAdd += StringTable.Get(7795) + convertingMessage.CC.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (convertingMessage.Bcc.Count > 0)
+                                                    fStringToAdd += StringTable.Get(7812) + convertingMessage.Bcc.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (convertingMessage.Subject.ToString().Length > 0)
+                                                    fStringToAdd += StringTable.Get(7831) + convertingMessage.Subject.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (attach.Length > 0)
+                                                    fStringToAdd += StringTable.Get(7858) + attach.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            // ---------------------------------------------
+                                            fStringToAdd += StringTable.Get(7891);
+                                            fStringToAdd += Encoding.UTF8.GetString(messageInBytes);
+                                            fStringToAdd += StringTable.Get(7896);
+                                            convertingMessage.HtmlBody = fStringToAdd;
+                                            File.WriteAllBytes(strConvertingMessage, Encoding.UTF8.GetBytes(fStringToAdd));
+                                            string strFileName = string.Empty;
+                                            string strFilePath = string.Empty;
+                                            strFileName = AddNameWithNoProblem(convertingMessage, messageIndexForResultFile);
+                                            strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(8009);
+                                            if (File.Exists(strFilePath))
+                                            {
+                                                strFilePath = string.Empty;
+                                                strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(6644) + messageIndexForResultFile.ToString() + StringTable.Get(8009);
+                                            }
+
+                                            try
+                                            {
+                                                using (var createFile = File.Create(strFilePath))
+                                                {
+                                                }
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            if (File.Exists(strFilePath))
+                                                File.Delete(strFilePath);
+                                            else
+                                                // if the file can't be created, use a simpler name
+                                                strFilePath = folderPath + StringTable.Get(5405) + messageIndexForResultFile.ToString() + StringTable.Get(8009);
+                                            int resalt = oUseOfficeConverter.ConvertFile(strConvertingMessage, strFilePath, eDirection.HTML_to_DOC);
+                                            if (File.Exists(strConvertingMessage))
+                                                File.Delete(strConvertingMessage);
+                                        }
+                                        catch
+                                        {
+                                        }
+                                    }
+                                    // for DOCX
+                                    else if (iSavingType == 8)
+                                    {
+                                        string strTempFilePath = folderPath + StringTable.Get(7517) + messageIndexForResultFile.ToString() + StringTable.Get(7925);
+                                        msgResult.Save(strTempFilePath, SaveOptions.DefaultEml);
+                                        try
+                                        {
+                                            var convertingMessage = MailMessage.Load(strTempFilePath);
+                                            string strConvertingMessage = folderPath + StringTable.Get(7517) + messageIndexForResultFile.ToString() + StringTable.Get(7526);
+                                            convertingMessage.Save(strConvertingMessage, SaveOptions.DefaultHtml);
+                                            if (File.Exists(strTempFilePath))
+                                                File.Delete(strTempFilePath);
+                                            var messageInBytes = File.ReadAllBytes(strConvertingMessage);
+                                            var oMessageOld = MapiMessage.FromMailMessage(convertingMessage);
+                                            // attachments
+                                            var attach = string.Empty;
+                                            foreach (MapiAttachment oAtt in oMessageOld.Attachments)
+                                            {
+                                                string fileName = string.Empty;
+                                                string temporaryPath2;
+                                                if (oAtt.LongFileName != null)
+                                                    fileName = oAtt.LongFileName;
+                                                else if (oAtt.DisplayName != null)
+                                                    fileName = oAtt.DisplayName;
+                                                else if (oAtt.FileName != null)
+                                                    fileName = oAtt.FileName;
+                                                fileName = AttachmentFileName(fileName);
+                                                string temporaryPath = folderPath + StringTable.Get(7966);
+                                                if (!Directory.Exists(temporaryPath))
+                                                {
+                                                    DirectoryInfo attachmentFolder = Directory.CreateDirectory(temporaryPath);
+                                                }
+
+                                                temporaryPath2 = temporaryPath + StringTable.Get(5405) + fileName;
+                                                if (File.Exists(temporaryPath2))
+                                                {
+                                                    string addNum = messageIndexForResultFile.ToString() + StringTable.Get(6644) + fileName;
+                                                    fileName = addNum;
+                                                    temporaryPath2 = temporaryPath + StringTable.Get(5405) + fileName;
+                                                }
+
+                                                oAtt.Save(temporaryPath2);
+                                                if (fileName.Length > 0)
+                                                {
+                                                    attach += fileName;
+                                                    attach += StringTable.Get(7537);
+                                                }
+                                            }
+                                            // --------------------------------------------
+                                            var fStringToAdd = string.Empty;
+                                            var msgCode = string.Empty;
+                                            try
+                                            {
+                                                msgCode = StringTable.Get(7989);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            fStringToAdd = StringTable.Get(7540) + msgCode + StringTable.Get(7684);
+                                            try
+                                            {
+                                                if (convertingMessage.Date.ToString().Length > 0)
+                                                    fStringToAdd += StringTable.Get(7715) + convertingMessage.Date.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (convertingMessage.From.ToString().Length > 0)
+                                                    fStringToAdd += StringTable.Get(7757) + convertingMessage.From.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (convertingMessage.To.ToString().Length > 0)
+                                                    fStringToAdd += StringTable.Get(7778) + convertingMessage.To.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (convertingMessage.CC.Count > 0)
+                                                    fStringToAdd += StringTable.Get(7795) + convertingMessage.CC.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (convertingMessage.Bcc.Count > 0)
+                                                    fStringToAdd += StringTable.Get(7812) + convertingMessage.Bcc.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (convertingMessage.Subject.ToString().Length > 0)
+                                                    fStringToAdd += StringTable.Get(7831) + convertingMessage.Subject.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            try
+                                            {
+                                                if (attach.Length > 0)
+                                                    fStringToAdd += StringTable.Get(7858) + attach.ToString() + StringTable.Get(7736);
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            // ---------------------------------------------
+                                            fStringToAdd += StringTable.Get(7891);
+                                            fStringToAdd += Encoding.UTF8.GetString(messageInBytes);
+                                            fStringToAdd += StringTable.Get(7896);
+                                            convertingMessage.HtmlBody = fStringToAdd;
+                                            File.WriteAllBytes(strConvertingMessage, Encoding.UTF8.GetBytes(fStringToAdd));
+                                            string strFileName = string.Empty;
+                                            string strFilePath = string.Empty;
+                                            strFileName = AddNameWithNoProblem(convertingMessage, messageIndexForResultFile);
+                                            strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(8018);
+                                            if (File.Exists(strFilePath))
+                                            {
+                                                strFilePath = string.Empty;
+                                                strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(6644) + messageIndexForResultFile.ToString() + StringTable.Get(8018);
+                                            }
+
+                                            try
+                                            {
+                                                using (var createFile = File.Create(strFilePath))
+                                                {
+                                                }
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            if (File.Exists(strFilePath))
+                                                File.Delete(strFilePath);
+                                            else
+                                                // if the file can't be created, use a simpler name
+                                                strFilePath = folderPath + StringTable.Get(5405) + messageIndexForResultFile.ToString() + StringTable.Get(8009);
+                                            int resalt = oUseOfficeConverter.ConvertFile(strConvertingMessage, strFilePath, eDirection.HTML_to_DOCX);
+                                            if (File.Exists(strConvertingMessage))
+                                                File.Delete(strConvertingMessage);
+                                        }
+                                        catch
+                                        {
+                                        }
+                                    }
+                                    // for EML with calendar entries collected into one file
+                                    else if (iSavingType == 9)
+                                    {
+                                        string strFileName = string.Empty;
+                                        string strFilePath = string.Empty;
+                                        if (LotusGemDomino)
+                                        {
+                                            try
+                                            {
+                                                strFilePath = GemDominoExportFile + StringTable.Get(5405) + StringTable.Get(8027) + messageIndexForResultFile.ToString() + StringTable.Get(8046);
+                                                string strCalendarFilePath = string.Empty;
+                                                strCalendarFilePath = GemDominoExportFile + StringTable.Get(5405) + StringTable.Get(8055) + StringTable.Get(8046);
+                                                var cs = (MapiCalendar)messageMapi.ToMapiMessageItem();
+                                                if (cs != null)
+                                                {
+                                                    cs.Save(strFilePath, AppointmentSaveFormat.Ics);
+                                                    try
+                                                    {
+                                                        var Bytes = File.ReadAllBytes(strFilePath);
+                                                        string result = Encoding.UTF8.GetString(Bytes);
+                                                        if (File.Exists(strCalendarFilePath))
+                                                            File.AppendAllText(strCalendarFilePath, StringTable.Get(7891));
+                                                        File.AppendAllText(strCalendarFilePath, result);
+                                                        File.Delete(strFilePath);
+                                                    }
+                                                    catch
+                                                    {
+                                                    }
+                                                }
+                                            }
+                                            catch
+                                            {
+                                            }
+                                        }
+                                        else
+                                        {
+                                            strFileName = AddNameWithNoProblem(msgResult, messageIndexForResultFile);
+                                            strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(7925);
+                                            if (File.Exists(strFilePath))
+                                            {
+                                                strFilePath = string.Empty;
+                                                strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(6644) + messageIndexForResultFile.ToString() + StringTable.Get(7925);
+                                            }
+
+                                            try
+                                            {
+                                                using (var createFile = File.Create(strFilePath))
+                                                {
+                                                }
+                                            }
+                                            catch
+                                            {
+                                            }
+
+                                            if (File.Exists(strFilePath))
+                                                File.Delete(strFilePath);
+                                            else
+                                                // if the file can't be created, use a simpler name
+                                                strFilePath = folderPath + StringTable.Get(5405) + messageIndexForResultFile.ToString() + StringTable.Get(7925);
+                                            msgResult.Save(strFilePath, SaveOptions.DefaultEml);
+                                            var lastModDate = msgResult.Date;
+                                            File.SetLastWriteTime(strFilePath, lastModDate);
+                                        }
+                                    }
+
+                                    // for Lotus Notes database
+                                    else if (iSavingType == 10)
+                                    {
+                                        string TempPathForLotusNotes;
+                                        string StrFilePathForLotusNotes;
+                                        TempPathForLotusNotes = Path.GetTempPath();
+                                        StrFilePathForLotusNotes = TempPathForLotusNotes + StringTable.Get(8080) + messageIndexForResultFile.ToString() + StringTable.Get(7499);
+                                        msgResult.Save(StrFilePathForLotusNotes, SaveOptions.DefaultMsgUnicode);
+                                        try
+                                        {
+                                            var ConvertingMessageForLN = MailMessage.Load(StrFilePathForLotusNotes);
+                                            string TempPathForLotusNotesHtml = TempPathForLotusNotes + StringTable.Get(8080) + messageIndexForResultFile.ToString() + StringTable.Get(7526);
+                                            ConvertingMessageForLN.Save(TempPathForLotusNotesHtml, SaveOptions.DefaultHtml);
+                                            if (File.Exists(TempPathForLotusNotesHtml))
+                                            {
+                                                if (folderInfo.ContainerClass == StringTable.Get(18))
+                                                {
+                                                    try
+                                                    {
+                                                        if (ldb_ExportDatabase == null)
+                                                        {
+                                                            NotesDatabase oDatabase_DbMailFile = nd_ExportSession.GetDatabase("", StringTable.Get(8087), true);
+                                                            string strOpenDb = lotus_TemplateName;
+                                                            ldb_ExportDatabase = oDatabase_DbMailFile.CreateFromTemplate("", strOpenDb, true, 0);
+                                                            ldb_ExportDatabase.GrantAccess(StringTable.Get(6866), ACLLEVEL.ACLLEVEL_READER);
+                                                        }
+                                                    }
+                                                    catch
+                                                    {
+                                                        var strCreateDatabaseForExportResult = StringTable.Get(8112);
+                                                        TopMostMessageBox.Show(strCreateDatabaseForExportResult, strMessageBoxCaption, MessageBoxButtons.OK);
+                                                    }
+
+                                                    try
+                                                    {
+                                                        if (ldb_ExportDatabase != null)
+                                                        {
+                                                            var contactMapiMessage = (MapiContact)messageMapi.ToMapiMessageItem();
+                                                            var oDocBase = ldb_ExportDatabase.CreateDocument();
+                                                            oDocBase.ReplaceItemValue(StringTable.Get(8246), StringTable.Get(8255));
+                                                            oDocBase.ReplaceItemValue(StringTable.Get(8268), StringTable.Get(8255));
+                                                            try
+                                                            {
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8277), contactMapiMessage.NameInfo.DisplayName);
+                                                                var lastnameSplit2 = oDocBase.ReplaceItemValue(StringTable.Get(8294), contactMapiMessage.NameInfo.DisplayName);
+                                                                var showDisplayNameArray = contactMapiMessage.NameInfo.DisplayName.Trim();
+                                                                var strSplitter = new char[1] { ' ' };
+                                                                var showDisplayNameArray2 = showDisplayNameArray.Split(strSplitter);
+                                                                var firstnameSplit = contactMapiMessage.NameInfo.GivenName;
+                                                                if (firstnameSplit.Trim() == string.Empty && contactMapiMessage.NameInfo.DisplayName.Trim() != string.Empty)
+                                                                {
+                                                                    var displayNameArray = contactMapiMessage.NameInfo.DisplayName.Trim();
+                                                                    strSplitter = new char[1] { ' ' };
+                                                                    firstnameSplit = displayNameArray.Split(strSplitter)[0];
+                                                                }
+
+                                                                var nameStringFirst2 = oDocBase.ReplaceItemValue(StringTable.Get(8317), firstnameSplit);
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8336), contactMapiMessage.NameInfo.MiddleName);
+                                                                var lastnameSplit = contactMapiMessage.NameInfo.Surname;
+                                                                if (lastnameSplit.Trim() == string.Empty && showDisplayNameArray2.Length > 1)
+                                                                    lastnameSplit = showDisplayNameArray2[1].Trim();
+                                                                var nameStringLast = oDocBase.ReplaceItemValue(StringTable.Get(8363), lastnameSplit);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+
+                                                            try
+                                                            {
+                                                                var nameStringMobile = oDocBase.ReplaceItemValue(StringTable.Get(8380), contactMapiMessage.Telephones.MobileTelephoneNumber);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+
+                                                            try
+                                                            {
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8411), contactMapiMessage.PhysicalAddresses.WorkAddress.City);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+
+                                                            try
+                                                            {
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8432), contactMapiMessage.ElectronicAddresses.Email1.EmailAddress);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+
+                                                            try
+                                                            {
+                                                                var nameStringPosition = oDocBase.ReplaceItemValue(StringTable.Get(8455), contactMapiMessage.ProfessionalInfo.Title);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+
+                                                            try
+                                                            {
+                                                                var nameStringCompany = oDocBase.ReplaceItemValue(StringTable.Get(8466), contactMapiMessage.ProfessionalInfo.CompanyName);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+
+                                                            try
+                                                            {
+                                                                var nameStringWorkCountry = oDocBase.ReplaceItemValue(StringTable.Get(8489), contactMapiMessage.PhysicalAddresses.WorkAddress.Country);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+
+                                                            try
+                                                            {
+                                                                var nameStringPostcode = oDocBase.ReplaceItemValue(StringTable.Get(8516), contactMapiMessage.PhysicalAddresses.WorkAddress.PostalCode);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+
+                                                            try
+                                                            {
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8535), contactMapiMessage.PhysicalAddresses.WorkAddress.StateOrProvince);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+
+                                                            try
+                                                            {
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8558), contactMapiMessage.PhysicalAddresses.WorkAddress.Street);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+
+                                                            try
+                                                            {
+                                                                var nameStringWorkFax = oDocBase.ReplaceItemValue(StringTable.Get(8597), contactMapiMessage.ElectronicAddresses.BusinessFax.FaxNumber);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+
+                                                            try
+                                                            {
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8558), contactMapiMessage.Telephones.BusinessTelephoneNumber);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+
+                                                            try
+                                                            {
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8638), contactMapiMessage.ProfessionalInfo.DepartmentName);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+
+                                                            try
+                                                            {
+                                                                var nameStringHomeCity = oDocBase.ReplaceItemValue(StringTable.Get(8659), contactMapiMessage.PhysicalAddresses.HomeAddress.City);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+
+                                                            try
+                                                            {
+                                                                var nameStringHomeCountry = oDocBase.ReplaceItemValue(StringTable.Get(8668), contactMapiMessage.PhysicalAddresses.HomeAddress.Country);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+
+                                                            try
+                                                            {
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8683), contactMapiMessage.PhysicalAddresses.HomeAddress.PostalCode);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+
+                                                            try
+                                                            {
+                                                                var nameStringHomeState = oDocBase.ReplaceItemValue(StringTable.Get(8690), contactMapiMessage.PhysicalAddresses.HomeAddress.StateOrProvince);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+
+                                                            try
+                                                            {
+                                                                var nameStringHomeStreet = oDocBase.ReplaceItemValue(StringTable.Get(8701), contactMapiMessage.PhysicalAddresses.HomeAddress.Street);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+
+                                                            try
+                                                            {
+                                                                var nameStringHomeFax = oDocBase.ReplaceItemValue(StringTable.Get(8728), contactMapiMessage.ElectronicAddresses.HomeFax.FaxNumber);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+
+                                                            try
+                                                            {
+                                                                var nameStringHomePhone = oDocBase.ReplaceItemValue(StringTable.Get(8765), contactMapiMessage.Telephones.HomeTelephoneNumber);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+
+                                                            try
+                                                            {
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8788), contactMapiMessage.PersonalInfo.BusinessHomePage);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+
+                                                            bool bCreated = oDocBase.Save(true, true, false);
+                                                            oDocBase.PutInFolder(strCurrentFolder, true);
+                                                        }
+                                                    }
+                                                    catch
+                                                    {
+                                                    }
+                                                }
+                                                else if (folderInfo.ContainerClass == StringTable.Get(109))
+                                                {
+                                                    try
+                                                    {
+                                                        var cs = (MapiCalendar)messageMapi.ToMapiMessageItem();
+                                                        var doc = ldb_MailDatabase.CreateDocument();
+                                                        doc.ReplaceItemValue(StringTable.Get(8246), StringTable.Get(8803));
+                                                        try
+                                                        {
+                                                            doc.ReplaceItemValue(StringTable.Get(8826), StringTable.Get(966));
+                                                        }
+                                                        catch
+                                                        {
+                                                        }
+
+                                                        try
+                                                        {
+                                                            var famTime = System.Convert.ToDateTime(cs.StartDate);
+                                                            var nItemStart = doc.ReplaceItemValue(StringTable.Get(8857), famTime);
+                                                            var nItemBegin = doc.ReplaceItemValue(StringTable.Get(312), famTime);
+                                                            doc.ReplaceItemValue(StringTable.Get(8884), famTime);
+                                                            var nItemDate = doc.ReplaceItemValue(StringTable.Get(8917), famTime);
+                                                        }
+                                                        catch
+                                                        {
+                                                        }
+
+                                                        try
+                                                        {
+                                                            var fourTime = System.Convert.ToDateTime(cs.EndDate);
+                                                            var nItemEnd = doc.ReplaceItemValue(StringTable.Get(8938), fourTime);
+                                                        }
+                                                        catch
+                                                        {
+                                                        }
+
+                                                        try
+                                                        {
+                                                            var nItemSubject = doc.ReplaceItemValue(StringTable.Get(367), cs.Subject);
+                                                        }
+                                                        catch
+                                                        {
+                                                        }
+
+                                                        try
+                                                        {
+                                                            doc.ReplaceItemValue(StringTable.Get(8961), cs.Location);
+                                                        }
+                                                        catch
+                                                        {
+                                                        }
+
+                                                        try
+                                                        {
+                                                            var nItemSendTo = doc.ReplaceItemValue(StringTable.Get(8978), StringTable.Get(635));
+                                                        }
+                                                        catch
+                                                        {
+                                                        }
+
+                                                        try
+                                                        {
+                                                            var nItemPrincipal = doc.ReplaceItemValue(StringTable.Get(9005), StringTable.Get(635));
+                                                        }
+                                                        catch
+                                                        {
+                                                        }
+
+                                                        try
+                                                        {
+                                                            var nItemBody = doc.ReplaceItemValue(StringTable.Get(9028), cs.Body);
+                                                        }
+                                                        catch
+                                                        {
+                                                        }
+
+                                                        bool bCreated = doc.ComputeWithForm(true, false);
+                                                        doc.Save(true, false, false);
+                                                        doc.PutInFolder(strCurrentFolder, true);
+                                                        doc = null;
+                                                    }
+                                                    catch
+                                                    {
+                                                    }
+                                                }
+                                                else
+                                                {
+                                                    try
+                                                    {
+                                                        string Variable_Attachment_Name = null;
+                                                        var mapiAttachColl = pst.ExtractAttachments(messageInfo);
+                                                        var alternatives = msgResult.LinkedResources;
+                                                        var fileStrlist = new System.Collections.ArrayList();
+                                                        string attachmentDir = System.IO.Path.GetTempPath() + StringTable.Get(9037);
+                                                        if (!Directory.Exists(attachmentDir))
+                                                        {
+                                                            DirectoryInfo attachmentFolder = Directory.CreateDirectory(attachmentDir);
+                                                        }
+
+                                                        foreach (var al in alternatives)
+                                                        {
+                                                            try
+                                                            {
+                                                                al.Save(attachmentDir + AttachmentFileName(al.ContentType.Name));
+                                                                fileStrlist.Add(attachmentDir + AttachmentFileName(al.ContentType.Name));
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+                                                        }
+                                                        // --------------------------------------------
+                                                        var doc = ldb_MailDatabase.CreateDocument();
+                                                        var oStream = nd_ExportSession.CreateStream();
+                                                        if (messageMapi.BodyHtml.Length == 0)
+                                                        {
+                                                            byte[] messageInBytes = File.ReadAllBytes(TempPathForLotusNotesHtml);
+                                                            string result = Encoding.UTF8.GetString(messageInBytes);
+                                                            int intBytes22 = oStream.WriteText(result, EOL_TYPE.EOL_NONE);
+                                                        }
+                                                        else
+                                                        {
+                                                            int BytesWritten = oStream.WriteText(messageMapi.BodyHtml, EOL_TYPE.EOL_NONE);
+                                                        }
+
+                                                        doc.CreateMIMEEntity(StringTable.Get(9028)).SetContentFromText(oStream, StringTable.Get(9046), MIME_ENCODING.ENC_IDENTITY_8BIT);
+                                                        doc.ReplaceItemValue(StringTable.Get(8246), StringTable.Get(9093));
+                                                        try
+                                                        {
+                                                            var nItemSubject = doc.ReplaceItemValue(StringTable.Get(367), messageMapi.Subject);
+                                                        }
+                                                        catch
+                                                        {
+                                                        }
+
+                                                        try
+                                                        {
+                                                            doc.ReplaceItemValue(StringTable.Get(9102), messageMapi.DisplayTo);
+                                                        }
+                                                        catch
+                                                        {
+                                                        }
+
+                                                        try
+                                                        {
+                                                            var nItemCC = doc.ReplaceItemValue(StringTable.Get(9115), messageMapi.DisplayCc);
+                                                        }
+                                                        catch
+                                                        {
+                                                        }
+
+                                                        try
+                                                        {
+                                                            var nItemBB = doc.ReplaceItemValue(StringTable.Get(9128), messageMapi.DisplayBcc);
+                                                        }
+                                                        catch
+                                                        {
+                                                        }
+
+                                                        try
+                                                        {
+                                                            var nItemFrom = doc.ReplaceItemValue(StringTable.Get(9151), ConvertingMessageForLN.From.ToString());
+                                                        }
+                                                        catch
+                                                        {
+                                                        }
+
+                                                        try
+                                                        {
+                                                            doc.ReplaceItemValue(StringTable.Get(9160), msgResult.Date);
+                                                        }
+                                                        catch
+                                                        {
+                                                        }
+
+                                                        var rtItem = doc.CreateRichTextItem(StringTable.Get(9181));
+                                                        foreach (string file in fileStrlist)
+                                                        {
+                                                            try
+                                                            {
+                                                                var nEmbedObject2 = rtItem.EmbedObject(EMBED_TYPE.EMBED_ATTACHMENT, "", file, StringTable.Get(9181));
+                                                                File.Delete(Variable_Attachment_Name);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+                                                        }
+
+                                                        fileStrlist.Clear();
+                                                        var MapiAttachcount = mapiAttachColl.GetEnumerator();
+                                                        while (MapiAttachcount.MoveNext())
+                                                        {
+                                                            var Aattachment = MapiAttachcount.Current;
+                                                            try
+                                                            {
+                                                                var filestr = attachmentDir + AttachmentFileName(Aattachment.LongFileName);
+                                                                Aattachment.Save(filestr);
+                                                                int noAttachment = fileStrlist.Add(filestr);
+                                                                var nEmbedObject2 = rtItem.EmbedObject(EMBED_TYPE.EMBED_ATTACHMENT, "", filestr, StringTable.Get(9181));
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+                                                        }
+
+                                                        bool bCreated = doc.Save(true, true, false);
+                                                        doc.PutInFolder(strCurrentFolder, true);
+                                                        foreach (string file in fileStrlist)
+                                                        {
+                                                            try
+                                                            {
+                                                                File.Delete(file);
+                                                            }
+                                                            catch
+                                                            {
+                                                            }
+                                                        }
+
+                                                        try
+                                                        {
+                                                            string path = Path.GetTempPath() + StringTable.Get(9202);
+                                                            Directory.Delete(path, true);
+                                                        }
+                                                        catch
+                                                        {
+                                                        }
+                                                    }
+                                                    catch
+                                                    {
+                                                    }
+
+                                                    File.Delete(TempPathForLotusNotesHtml);
+                                                    File.Delete(StrFilePathForLotusNotes);
+                                                }
+                                            }
+                                        }
+                                        catch
+                                        {
+                                        }
+                                    }
+                                }
+                                catch
+                                {
+                                }
+                            }
+                        }
+
+                        if (iSavingType == 4 && oMboxWriter != null)
+                            oMboxWriter.Dispose();
+                    }
+                }
+
+                if (folderInfo.HasSubFolders == false)
+                    strProcessingFolderName = string.Empty;
+                else
+                {
+                    strProcessingFolderName = strFolderTechnicalName;
+                    if (strProcessingFolderName == StringTable.Get(3274))
+                    {
+                        strProcessingFolderName = string.Empty;
+                        foreach (var f in folderInfo.GetSubFolders())
+                        {
+                            var folderTemp = folderInfo.GetSubFolder(f.DisplayName);
+                            ReadFolderStructure(iSavingType, folderTemp, pst, folderInfo_Write, folderPath, strTreePath, strCurrentFolder);
+                        }
+                    }
+                    else
+                    {
+                        foreach (var f in folderInfo.GetSubFolders())
+                        {
+                            var folderTemp = folderInfo.GetSubFolder(f.DisplayName);
+                            ReadFolderStructure(iSavingType, folderTemp, pst, folderInfo_Write, folderPath, strTreePath, strCurrentFolder);
+                        }
+                    }
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        private static string AttachmentFileName(string name)
+        {
+            if (string.IsNullOrEmpty(name))
+                return name;
+            int separatorPosition = name.LastIndexOfAny(new char[] { '\\', '/', ':' });
+            string lastPart = separatorPosition == -1 ? name : name.Substring(separatorPosition + 1);
+            if (lastPart.Trim().Trim('.').Length == 0)
+                return string.Empty;
+            return lastPart;
+        }
+    }
+}
