@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
@@ -17,6 +18,208 @@ namespace NorreRen
 {
     public partial class frmMainControl : System.Windows.Forms.Form
     {
+        // output list index -> the iSavingType that ReadFolderStructure switches on
+        private static readonly Int32[] SavingTypes = { 0, 1, 2, 3, 2, 4, 5, 6, 3, 7, 8, 9, 10 };
+        private PersonalStorage pst;
+        private string strPstPath = string.Empty;
+        private PersonalStorage pstOutput;
+        private string strOutputPstPath = string.Empty;
+        private Int32 iTotalMessages;
+        private FolderInfo folderInfo_Root;
+        private List<string> ListSelectedPath = new List<string>();
+        private Int32 Process_display_selectedType;
+        private bool blSaveFolderStructure;
+        private bool blIsSomeProblemOccurred;
+        // trial limit of 25 messages per folder: the program has no licence
+        private bool blDemo = true;
+        private string strLastFolderName = string.Empty;
+        private string strProcessingFolderName = string.Empty;
+        private string strMessageBoxCaption = string.Empty;
+        private UseOffice oUseOfficeConverter;
+        private NotesSession nd_ExportSession;
+        private NotesDatabase ldb_MailDatabase;
+        private NotesDatabase ldb_ExportDatabase;
+        private string lotus_TemplateName = string.Empty;
+
+        public frmMainControl()
+        {
+            InitializeComponent();
+            strMessageBoxCaption = Text;
+            cmbOutputType.SelectedIndex = 0;
+        }
+
+        private void btnOpen_Click(object sender, EventArgs e)
+        {
+            using (var openFileDialog = new OpenFileDialog { Filter = "PST (*.pst)|*.pst" })
+            {
+                if (openFileDialog.ShowDialog(this) == DialogResult.OK)
+                    OpenPst(openFileDialog.FileName);
+            }
+        }
+
+        internal void OpenPst(string strPath)
+        {
+            if (pst != null)
+                pst.Dispose();
+            pst = PersonalStorage.FromFile(strPath);
+            strPstPath = strPath;
+            txtPstPath.Text = strPath;
+            iTotalMessages = 0;
+            tvFolders.Nodes.Clear();
+            var topNode = tvFolders.Nodes.Add(Path.GetFileName(strPath));
+            topNode.Checked = true;
+            AddFolderNode(topNode, pst.RootFolder);
+            tvFolders.ExpandAll();
+        }
+
+        // each node's text is built as ReadFolderStructure builds strMessageCount, so that FullPath matches its strTreePath
+        private void AddFolderNode(TreeNode parentNode, FolderInfo folderInfo)
+        {
+            string strFolderName = folderInfo.DisplayName;
+            if (strFolderName.Length == 0)
+                strFolderName = StringTable.Get(697);
+            var node = parentNode.Nodes.Add(strFolderName + StringTable.Get(3268) + folderInfo.ContentCount + StringTable.Get(3271));
+            node.Checked = true;
+            iTotalMessages += folderInfo.ContentCount;
+            foreach (var subFolder in folderInfo.GetSubFolders())
+                AddFolderNode(node, subFolder);
+        }
+
+        private void btnBrowse_Click(object sender, EventArgs e)
+        {
+            using (var folderBrowserDialog = new FolderBrowserDialog())
+            {
+                if (folderBrowserDialog.ShowDialog(this) == DialogResult.OK)
+                    txtOutputFolder.Text = folderBrowserDialog.SelectedPath;
+            }
+        }
+
+        private void btnConvert_Click(object sender, EventArgs e)
+        {
+            string strOutputFolder = txtOutputFolder.Text.Trim();
+            if (pst == null || strOutputFolder.Length == 0)
+            {
+                TopMostMessageBox.Show("Open a PST file and choose an output folder first.", strMessageBoxCaption, MessageBoxButtons.OK);
+                return;
+            }
+
+            Directory.CreateDirectory(strOutputFolder);
+            Process_display_selectedType = cmbOutputType.SelectedIndex;
+            Int32 iSavingType = SavingTypes[Process_display_selectedType];
+            blSaveFolderStructure = chkSaveFolderStructure.Checked;
+            blIsSomeProblemOccurred = false;
+            ListSelectedPath.Clear();
+            AddCheckedPaths(tvFolders.Nodes);
+            progressBar.Maximum = iTotalMessages;
+            progressBar.Value = 0;
+            if (iSavingType == 0)
+            {
+                strOutputPstPath = NewPstPath();
+                pstOutput = PersonalStorage.Create(strOutputPstPath, FileFormatVersion.Unicode);
+                folderInfo_Root = pstOutput.RootFolder;
+            }
+            else if (iSavingType == 7 || iSavingType == 8)
+                oUseOfficeConverter = new UseOffice();
+            else if (iSavingType == 10)
+            {
+                nd_ExportSession = new NotesSession();
+                nd_ExportSession.Initialize("");
+                string strDatabasePath = Path.Combine(strOutputFolder, Path.GetFileNameWithoutExtension(strPstPath));
+                ldb_MailDatabase = nd_ExportSession.GetDatabase("", strDatabasePath + ".nsf", true);
+                lotus_TemplateName = strDatabasePath + "_contacts.nsf";
+                ldb_ExportDatabase = null;
+            }
+
+            btnConvert.Enabled = false;
+            ReadFolderStructure(iSavingType, pst.RootFolder, pst, folderInfo_Root, strOutputFolder, tvFolders.Nodes[0].Text, "");
+            btnConvert.Enabled = true;
+            if (pstOutput != null)
+                pstOutput.Dispose();
+            pstOutput = null;
+            folderInfo_Root = null;
+            oUseOfficeConverter = null;
+            nd_ExportSession = null;
+            ldb_MailDatabase = null;
+            ldb_ExportDatabase = null;
+            lblStatus.Text = "Converted " + progressBar.Value + " messages to " + strOutputFolder;
+        }
+
+        private void AddCheckedPaths(TreeNodeCollection nodes)
+        {
+            foreach (TreeNode node in nodes)
+            {
+                if (node.Checked)
+                    ListSelectedPath.Add(node.FullPath);
+                AddCheckedPaths(node.Nodes);
+            }
+        }
+
+        // a numbered PST in the output folder that overwrites no file, the input included
+        private string NewPstPath()
+        {
+            string strPath;
+            Int32 i = 0;
+            do
+            {
+                i += 1;
+                strPath = Path.Combine(txtOutputFolder.Text.Trim(), Path.GetFileNameWithoutExtension(strPstPath) + "_" + i + ".pst");
+            }
+            while (File.Exists(strPath));
+            return strPath;
+        }
+
+        // when the output PST has reached the size set beside chkReindexPst, go on in the next numbered PST
+        private void CheckPstSize(ref FolderInfo folderInfo_Write, string strTreePath, string strCurrentFolder, FolderInfo folderInfo)
+        {
+            if (pstOutput == null || new FileInfo(strOutputPstPath).Length < numPstSize.Value * 1024 * 1024)
+                return;
+            pstOutput.Dispose();
+            try
+            {
+                strOutputPstPath = NewPstPath();
+                pstOutput = PersonalStorage.Create(strOutputPstPath, FileFormatVersion.Unicode);
+            }
+            catch
+            {
+                pstOutput = null;
+                blIsSomeProblemOccurred = true;
+                return;
+            }
+
+            folderInfo_Root = pstOutput.RootFolder;
+            folderInfo_Write = folderInfo_Root;
+            string[] strFolders = strCurrentFolder.Split('\\');
+            for (Int32 i = 0; i < strFolders.Length - 1; i++)
+                folderInfo_Write = folderInfo_Write.AddSubFolder(strFolders[i]);
+            folderInfo_Write = folderInfo_Write.AddSubFolder(strFolders[strFolders.Length - 1], folderInfo.ContainerClass);
+        }
+
+        private void ProgressbarMinus(Int32 iMessageNumber)
+        {
+            if (progressBar.Value < progressBar.Maximum)
+                progressBar.Value += 1;
+            lblStatus.Text = strLastFolderName + ": " + iMessageNumber;
+            Application.DoEvents();
+        }
+
+        // a file name from the subject: no characters that a Windows file name can't hold, the message number when nothing is left
+        private string AddNameWithNoProblem(MailMessage message, Int32 iMessageNumber)
+        {
+            var strName = new StringBuilder();
+            foreach (char c in message.Subject ?? string.Empty)
+            {
+                if (!char.IsControl(c) && "\\/:*?\"<>|".IndexOf(c) == -1)
+                    strName.Append(c);
+            }
+
+            string strFileName = strName.ToString().Trim();
+            if (strFileName.Length > 100)
+                strFileName = strFileName.Substring(0, 100).Trim();
+            if (strFileName.Length == 0)
+                strFileName = iMessageNumber.ToString();
+            return strFileName;
+        }
+
         public void ReadFolderStructure(Int32 iSavingType, FolderInfo folderInfo, PersonalStorage pst, FolderInfo folderInfo_Write, string folderPath, string strTreePath, string strCurrentFolder)
         {
             try
@@ -845,7 +1048,7 @@ namespace NorreRen
                                                 File.Delete(strFilePath);
                                             else
                                                 // if the file can't be created, use a simpler name
-                                                strFilePath = folderPath + StringTable.Get(5405) + messageIndexForResultFile.ToString() + StringTable.Get(7937);
+                                                strFilePath = folderPath + StringTable.Get(5405) + messageIndexForResultFile.ToString() + StringTable.Get(8000);
                                             var printer = new MailPrinter();
                                             printer.FormattingFlags = default(MessageFormattingFlags);
                                             printer.Print(convertingMessage, strFilePath, default(PrintFormat));
@@ -1171,7 +1374,7 @@ namespace NorreRen
                                                 File.Delete(strFilePath);
                                             else
                                                 // if the file can't be created, use a simpler name
-                                                strFilePath = folderPath + StringTable.Get(5405) + messageIndexForResultFile.ToString() + StringTable.Get(8009);
+                                                strFilePath = folderPath + StringTable.Get(5405) + messageIndexForResultFile.ToString() + StringTable.Get(8018);
                                             int resalt = oUseOfficeConverter.ConvertFile(strConvertingMessage, strFilePath, eDirection.HTML_to_DOCX);
                                             if (File.Exists(strConvertingMessage))
                                                 File.Delete(strConvertingMessage);
