@@ -15,19 +15,18 @@ namespace Aspose.Email.Outlook
 
     public abstract class MapiPropertySet
     {
-        private readonly Dictionary<string, string> properties;
         private readonly string prefix;
 
         internal MapiPropertySet(Dictionary<string, string> properties, string prefix = "")
         {
-            this.properties = properties;
+            Properties = properties;
             this.prefix = prefix;
         }
 
-        internal Dictionary<string, string> Properties => properties;
+        internal Dictionary<string, string> Properties { get; }
 
         protected string Get([CallerMemberName] string name = null) =>
-            properties.TryGetValue(prefix + name, out var value) ? value : string.Empty;
+            Properties.TryGetValue(prefix + name, out var value) ? value : string.Empty;
     }
 
     public class MapiContact : MapiPropertySet, IMapiMessageItem
