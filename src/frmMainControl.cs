@@ -222,11 +222,11 @@ namespace NorreRen
 
         public void ReadFolderStructure(Int32 iSavingType, FolderInfo folderInfo, PersonalStorage pst, FolderInfo folderInfo_Write, string folderPath, string strTreePath, string strCurrentFolder)
         {
+            MboxrdStorageWriter oMboxWriter = null;
             try
             {
                 bool LotusGemDomino = false;
                 string GemDominoExportFile = string.Empty;
-                MboxrdStorageWriter oMboxWriter = null;
                 // technical folder name, needed to be created in PST
                 string strFolderTechnicalName = folderInfo.DisplayName;
                 if (strFolderTechnicalName.Length == 0)
@@ -348,9 +348,10 @@ namespace NorreRen
                                     GemDominoExportFile += StringTable.Get(7469);
                                     if (Directory.Exists(GemDominoExportFile))
                                     {
+                                        string strExportFolderName = GemDominoExportFile;
                                         for (Int32 i = 1; i <= 199; i++)
                                         {
-                                            GemDominoExportFile += i.ToString();
+                                            GemDominoExportFile = strExportFolderName + i.ToString();
                                             if (!Directory.Exists(GemDominoExportFile))
                                             {
                                                 break;
@@ -936,9 +937,9 @@ namespace NorreRen
                                                     temporaryPath2 = temporaryPath + StringTable.Get(5405) + fileName;
                                                 }
 
-                                                oAtt.Save(temporaryPath2);
                                                 if (fileName.Length > 0)
                                                 {
+                                                    oAtt.Save(temporaryPath2);
                                                     attach += fileName;
                                                     attach += StringTable.Get(7537);
                                                 }
@@ -1100,9 +1101,9 @@ namespace NorreRen
                                                     temporaryPath2 = temporaryPath + StringTable.Get(5405) + fileName;
                                                 }
 
-                                                oAtt.Save(temporaryPath2);
                                                 if (fileName.Length > 0)
                                                 {
+                                                    oAtt.Save(temporaryPath2);
                                                     attach += fileName;
                                                     attach += StringTable.Get(7537);
                                                 }
@@ -1262,9 +1263,9 @@ namespace NorreRen
                                                     temporaryPath2 = temporaryPath + StringTable.Get(5405) + fileName;
                                                 }
 
-                                                oAtt.Save(temporaryPath2);
                                                 if (fileName.Length > 0)
                                                 {
+                                                    oAtt.Save(temporaryPath2);
                                                     attach += fileName;
                                                     attach += StringTable.Get(7537);
                                                 }
@@ -1772,7 +1773,6 @@ namespace NorreRen
                                                 {
                                                     try
                                                     {
-                                                        string Variable_Attachment_Name = null;
                                                         var mapiAttachColl = pst.ExtractAttachments(messageInfo);
                                                         var alternatives = msgResult.LinkedResources;
                                                         var fileStrlist = new System.Collections.ArrayList();
@@ -1863,7 +1863,7 @@ namespace NorreRen
                                                             try
                                                             {
                                                                 var nEmbedObject2 = rtItem.EmbedObject(EMBED_TYPE.EMBED_ATTACHMENT, "", file, StringTable.Get(9181));
-                                                                File.Delete(Variable_Attachment_Name);
+                                                                File.Delete(file);
                                                             }
                                                             catch
                                                             {
@@ -1912,10 +1912,10 @@ namespace NorreRen
                                                     catch
                                                     {
                                                     }
-
-                                                    File.Delete(TempPathForLotusNotesHtml);
-                                                    File.Delete(StrFilePathForLotusNotes);
                                                 }
+
+                                                File.Delete(TempPathForLotusNotesHtml);
+                                                File.Delete(StrFilePathForLotusNotes);
                                             }
                                         }
                                         catch
@@ -1944,7 +1944,7 @@ namespace NorreRen
                         strProcessingFolderName = string.Empty;
                         foreach (var f in folderInfo.GetSubFolders())
                         {
-                            var folderTemp = folderInfo.GetSubFolder(f.DisplayName);
+                            var folderTemp = f;
                             ReadFolderStructure(iSavingType, folderTemp, pst, folderInfo_Write, folderPath, strTreePath, strCurrentFolder);
                         }
                     }
@@ -1952,7 +1952,7 @@ namespace NorreRen
                     {
                         foreach (var f in folderInfo.GetSubFolders())
                         {
-                            var folderTemp = folderInfo.GetSubFolder(f.DisplayName);
+                            var folderTemp = f;
                             ReadFolderStructure(iSavingType, folderTemp, pst, folderInfo_Write, folderPath, strTreePath, strCurrentFolder);
                         }
                     }
@@ -1960,6 +1960,8 @@ namespace NorreRen
             }
             catch
             {
+                if (iSavingType == 4 && oMboxWriter != null)
+                    oMboxWriter.Dispose();
             }
         }
 

@@ -197,9 +197,13 @@ namespace NorreRen.Tests
         [Fact]
         public void Printed()
         {
-            var printed = File.ReadAllText(Written(Convert(7), "Inbox", "Quarterly report", 8000));
+            var files = Convert(7);
+            var printed = File.ReadAllText(Written(files, "Inbox", "Quarterly report", 8000));
             Assert.Contains(StringTable.Get(7831) + "Quarterly report", printed);
             Assert.Contains("The quarterly figures are attached.", printed);
+            // an attachment with no name: its message is printed, and nothing is saved under the attachment folder's own path
+            Assert.Contains("Kickoff is on Monday.", File.ReadAllText(Written(files, "Projects", "Project kickoff", 8000)));
+            Assert.DoesNotContain(files, f => f.EndsWith(StringTable.Get(7966) + StringTable.Get(5405)));
         }
 
         [Fact]

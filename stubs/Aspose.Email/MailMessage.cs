@@ -105,7 +105,11 @@ namespace Aspose.Email.Mail
                 builder.TextBody = Body;
                 builder.HtmlBody = HtmlBody.Length > 0 ? HtmlBody : null;
                 foreach (var attachment in Attachments)
-                    builder.Attachments.Add(attachment.Name, attachment.Data);
+                {
+                    // MimeKit asks a file name; a nameless attachment stays nameless
+                    var part = (MimePart)builder.Attachments.Add(attachment.Name ?? "attachment", attachment.Data);
+                    part.FileName = attachment.Name;
+                }
             }
             foreach (var resource in LinkedResources)
                 builder.LinkedResources.Add(resource.Name, resource.Data).ContentId = resource.ContentId;

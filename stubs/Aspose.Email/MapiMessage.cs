@@ -98,7 +98,7 @@ namespace Aspose.Email.Outlook
                 Recipients.Select(r => new XElement("Recipient", new XAttribute("Type", r.Type), new XAttribute("DisplayName", r.DisplayName), new XAttribute("EmailAddress", r.EmailAddress))),
                 new XElement("Body", Body),
                 new XElement("BodyHtml", BodyHtml),
-                Attachments.Select(a => new XElement("Attachment", new XAttribute("LongFileName", a.LongFileName), Convert.ToBase64String(a.BinaryData))),
+                Attachments.Select(a => new XElement("Attachment", a.LongFileName == null ? null : new XAttribute("LongFileName", a.LongFileName), Convert.ToBase64String(a.BinaryData))),
                 Properties.Select(p => new XElement("Property", new XAttribute("Name", p.Key), p.Value)));
     }
 
