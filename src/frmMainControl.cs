@@ -1944,16 +1944,14 @@ namespace NorreRen
                         strProcessingFolderName = string.Empty;
                         foreach (var f in folderInfo.GetSubFolders())
                         {
-                            var folderTemp = f;
-                            ReadFolderStructure(iSavingType, folderTemp, pst, folderInfo_Write, folderPath, strTreePath, strCurrentFolder);
+                            ReadFolderStructure(iSavingType, f, pst, folderInfo_Write, folderPath, strTreePath, strCurrentFolder);
                         }
                     }
                     else
                     {
                         foreach (var f in folderInfo.GetSubFolders())
                         {
-                            var folderTemp = f;
-                            ReadFolderStructure(iSavingType, folderTemp, pst, folderInfo_Write, folderPath, strTreePath, strCurrentFolder);
+                            ReadFolderStructure(iSavingType, f, pst, folderInfo_Write, folderPath, strTreePath, strCurrentFolder);
                         }
                     }
                 }
