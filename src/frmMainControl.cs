@@ -194,7 +194,7 @@ namespace NorreRen
             folderInfo_Write = folderInfo_Write.AddSubFolder(strFolders[strFolders.Length - 1], folderInfo.ContainerClass);
         }
 
-        private void ProgressbarMinus(Int32 iMessageNumber)
+        private void ShowProgress(Int32 iMessageNumber)
         {
             if (progressBar.Value < progressBar.Maximum)
                 progressBar.Value += 1;
@@ -203,7 +203,7 @@ namespace NorreRen
         }
 
         // a file name from the subject: no characters that a Windows file name can't hold, the message number when nothing is left
-        private string AddNameWithNoProblem(MailMessage message, Int32 iMessageNumber)
+        private string FileNameFromSubject(MailMessage message, Int32 iMessageNumber)
         {
             var strName = new StringBuilder();
             foreach (char c in message.Subject ?? string.Empty)
@@ -425,7 +425,7 @@ namespace NorreRen
                                     }
 
                                     messageIndexForResultFile += 1;
-                                    ProgressbarMinus(messageIndexForResultFile);
+                                    ShowProgress(messageIndexForResultFile);
                                     var messageMapi = pst.ExtractMessage(messageInfo);
                                     var mapiInterpretor = MailMessageInterpretorFactory.Instance.GetIntepretor(messageMapi.MessageClass);
                                     var msgResult = mapiInterpretor.Interpret(messageMapi);
@@ -448,7 +448,7 @@ namespace NorreRen
                                     {
                                         string strFileName = string.Empty;
                                         string strFilePath = string.Empty;
-                                        strFileName = AddNameWithNoProblem(msgResult, messageIndexForResultFile);
+                                        strFileName = FileNameFromSubject(msgResult, messageIndexForResultFile);
                                         strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(7499);
                                         if (File.Exists(strFilePath))
                                         {
@@ -483,7 +483,7 @@ namespace NorreRen
                                             string strFilePath;
                                             strFileName = string.Empty;
                                             strFilePath = string.Empty;
-                                            strFileName = AddNameWithNoProblem(msgResult, messageIndexForResultFile);
+                                            strFileName = FileNameFromSubject(msgResult, messageIndexForResultFile);
                                             strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(7508);
                                             if (File.Exists(strFilePath))
                                             {
@@ -520,7 +520,7 @@ namespace NorreRen
                                                 string strFilePath;
                                                 strFileName = string.Empty;
                                                 strFilePath = string.Empty;
-                                                strFileName = AddNameWithNoProblem(msgResult, messageIndexForResultFile);
+                                                strFileName = FileNameFromSubject(msgResult, messageIndexForResultFile);
                                                 strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(7526);
                                                 if (File.Exists(strFilePath))
                                                 {
@@ -651,7 +651,7 @@ namespace NorreRen
                                     {
                                         string strFileName = string.Empty;
                                         string strFilePath = string.Empty;
-                                        strFileName = AddNameWithNoProblem(msgResult, messageIndexForResultFile);
+                                        strFileName = FileNameFromSubject(msgResult, messageIndexForResultFile);
                                         strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(7925);
                                         if (File.Exists(strFilePath))
                                         {
@@ -791,7 +791,7 @@ namespace NorreRen
                                             File.WriteAllBytes(strConvertingMessageForPDF, Encoding.UTF8.GetBytes(fStringToAdd));
                                             string strFileName = string.Empty;
                                             string strFilePath = string.Empty;
-                                            strFileName = AddNameWithNoProblem(ConvertingMessageForPDF, messageIndexForResultFile);
+                                            strFileName = FileNameFromSubject(ConvertingMessageForPDF, messageIndexForResultFile);
                                             strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(7937);
                                             if (File.Exists(strFilePath))
                                             {
@@ -1027,7 +1027,7 @@ namespace NorreRen
                                             File.WriteAllBytes(strConvertingMessage, Encoding.UTF8.GetBytes(fStringToAdd));
                                             string strFileName = string.Empty;
                                             string strFilePath = string.Empty;
-                                            strFileName = AddNameWithNoProblem(convertingMessage, messageIndexForResultFile);
+                                            strFileName = FileNameFromSubject(convertingMessage, messageIndexForResultFile);
                                             strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(8000);
                                             if (File.Exists(strFilePath))
                                             {
@@ -1191,7 +1191,7 @@ namespace NorreRen
                                             File.WriteAllBytes(strConvertingMessage, Encoding.UTF8.GetBytes(fStringToAdd));
                                             string strFileName = string.Empty;
                                             string strFilePath = string.Empty;
-                                            strFileName = AddNameWithNoProblem(convertingMessage, messageIndexForResultFile);
+                                            strFileName = FileNameFromSubject(convertingMessage, messageIndexForResultFile);
                                             strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(8009);
                                             if (File.Exists(strFilePath))
                                             {
@@ -1353,7 +1353,7 @@ namespace NorreRen
                                             File.WriteAllBytes(strConvertingMessage, Encoding.UTF8.GetBytes(fStringToAdd));
                                             string strFileName = string.Empty;
                                             string strFilePath = string.Empty;
-                                            strFileName = AddNameWithNoProblem(convertingMessage, messageIndexForResultFile);
+                                            strFileName = FileNameFromSubject(convertingMessage, messageIndexForResultFile);
                                             strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(8018);
                                             if (File.Exists(strFilePath))
                                             {
@@ -1420,7 +1420,7 @@ namespace NorreRen
                                         }
                                         else
                                         {
-                                            strFileName = AddNameWithNoProblem(msgResult, messageIndexForResultFile);
+                                            strFileName = FileNameFromSubject(msgResult, messageIndexForResultFile);
                                             strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(7925);
                                             if (File.Exists(strFilePath))
                                             {
