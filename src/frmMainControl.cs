@@ -39,7 +39,7 @@ namespace NorreRen
         private NotesSession nd_ExportSession;
         private NotesDatabase ldb_MailDatabase;
         private NotesDatabase ldb_ExportDatabase;
-        private string lotus_TemplateName = string.Empty;
+        private string lotus_ContactsDatabaseName = string.Empty;
 
         public frmMainControl()
         {
@@ -126,7 +126,7 @@ namespace NorreRen
                 nd_ExportSession.Initialize("");
                 string strDatabasePath = Path.Combine(strOutputFolder, Path.GetFileNameWithoutExtension(strPstPath));
                 ldb_MailDatabase = nd_ExportSession.GetDatabase("", strDatabasePath + ".nsf", true);
-                lotus_TemplateName = strDatabasePath + "_contacts.nsf";
+                lotus_ContactsDatabaseName = strDatabasePath + "_contacts.nsf";
                 ldb_ExportDatabase = null;
             }
 
@@ -225,8 +225,8 @@ namespace NorreRen
             MboxrdStorageWriter oMboxWriter = null;
             try
             {
-                bool LotusGemDomino = false;
-                string GemDominoExportFile = string.Empty;
+                bool blCalendarFolder = false;
+                string strCalendarExportFolder = string.Empty;
                 // technical folder name, needed to be created in PST
                 string strFolderTechnicalName = folderInfo.DisplayName;
                 if (strFolderTechnicalName.Length == 0)
@@ -341,26 +341,26 @@ namespace NorreRen
                             {
                                 if (folderInfo.ContainerClass == StringTable.Get(109))
                                 {
-                                    LotusGemDomino = true;
-                                    GemDominoExportFile = folderPath;
-                                    GemDominoExportFile = GemDominoExportFile.Replace(strCurrentFolder, "");
-                                    GemDominoExportFile = GemDominoExportFile.Remove(GemDominoExportFile.Length - 1, 1);
-                                    GemDominoExportFile += StringTable.Get(7469);
-                                    if (Directory.Exists(GemDominoExportFile))
+                                    blCalendarFolder = true;
+                                    strCalendarExportFolder = folderPath;
+                                    strCalendarExportFolder = strCalendarExportFolder.Replace(strCurrentFolder, "");
+                                    strCalendarExportFolder = strCalendarExportFolder.Remove(strCalendarExportFolder.Length - 1, 1);
+                                    strCalendarExportFolder += StringTable.Get(7469);
+                                    if (Directory.Exists(strCalendarExportFolder))
                                     {
-                                        string strExportFolderName = GemDominoExportFile;
+                                        string strExportFolderName = strCalendarExportFolder;
                                         for (Int32 i = 1; i <= 199; i++)
                                         {
-                                            GemDominoExportFile = strExportFolderName + i.ToString();
-                                            if (!Directory.Exists(GemDominoExportFile))
+                                            strCalendarExportFolder = strExportFolderName + i.ToString();
+                                            if (!Directory.Exists(strCalendarExportFolder))
                                             {
                                                 break;
                                             }
                                         }
                                     }
 
-                                    if (!Directory.Exists(GemDominoExportFile))
-                                        Directory.CreateDirectory(GemDominoExportFile);
+                                    if (!Directory.Exists(strCalendarExportFolder))
+                                        Directory.CreateDirectory(strCalendarExportFolder);
                                 }
                             }
                         }
@@ -368,7 +368,7 @@ namespace NorreRen
                         {
                         }
 
-                        if (!LotusGemDomino)
+                        if (!blCalendarFolder)
                             Directory.CreateDirectory(folderPath);
                     }
                 }
@@ -687,17 +687,17 @@ namespace NorreRen
                                     // for PDF with embedded attachments
                                     else if (iSavingType == 5)
                                     {
-                                        string tmpfTempSaveStringForPdf = folderPath + StringTable.Get(7517) + messageIndexForResultFile.ToString() + StringTable.Get(7499);
-                                        msgResult.Save(tmpfTempSaveStringForPdf, SaveOptions.DefaultMsgUnicode);
+                                        string strTempFilePath = folderPath + StringTable.Get(7517) + messageIndexForResultFile.ToString() + StringTable.Get(7499);
+                                        msgResult.Save(strTempFilePath, SaveOptions.DefaultMsgUnicode);
                                         try
                                         {
-                                            var ConvertingMessageForPDF = MailMessage.Load(tmpfTempSaveStringForPdf);
-                                            string strConvertingMessageForPDF = folderPath + StringTable.Get(7517) + messageIndexForResultFile.ToString() + StringTable.Get(7526);
-                                            ConvertingMessageForPDF.Save(strConvertingMessageForPDF, SaveOptions.DefaultHtml);
-                                            if (File.Exists(tmpfTempSaveStringForPdf))
-                                                File.Delete(tmpfTempSaveStringForPdf);
-                                            var strConvertingMessage = File.ReadAllBytes(strConvertingMessageForPDF);
-                                            var oMessageOld = MapiMessage.FromMailMessage(ConvertingMessageForPDF);
+                                            var convertingMessage = MailMessage.Load(strTempFilePath);
+                                            string strConvertingMessage = folderPath + StringTable.Get(7517) + messageIndexForResultFile.ToString() + StringTable.Get(7526);
+                                            convertingMessage.Save(strConvertingMessage, SaveOptions.DefaultHtml);
+                                            if (File.Exists(strTempFilePath))
+                                                File.Delete(strTempFilePath);
+                                            var messageInBytes = File.ReadAllBytes(strConvertingMessage);
+                                            var oMessageOld = MapiMessage.FromMailMessage(convertingMessage);
                                             // attachments
                                             var attach = string.Empty;
                                             foreach (MapiAttachment oAtt in oMessageOld.Attachments)
@@ -720,7 +720,7 @@ namespace NorreRen
                                             var msgCode = string.Empty;
                                             try
                                             {
-                                                msgCode = ConvertingMessageForPDF.BodyEncoding.ToString();
+                                                msgCode = convertingMessage.BodyEncoding.ToString();
                                             }
                                             catch
                                             {
@@ -729,8 +729,8 @@ namespace NorreRen
                                             fStringToAdd = StringTable.Get(7540) + msgCode + StringTable.Get(7684);
                                             try
                                             {
-                                                if (ConvertingMessageForPDF.Date.ToString().Length > 0)
-                                                    fStringToAdd += StringTable.Get(7715) + ConvertingMessageForPDF.Date.ToString() + StringTable.Get(7736);
+                                                if (convertingMessage.Date.ToString().Length > 0)
+                                                    fStringToAdd += StringTable.Get(7715) + convertingMessage.Date.ToString() + StringTable.Get(7736);
                                             }
                                             catch
                                             {
@@ -738,8 +738,8 @@ namespace NorreRen
 
                                             try
                                             {
-                                                if (ConvertingMessageForPDF.From.ToString().Length > 0)
-                                                    fStringToAdd += StringTable.Get(7757) + ConvertingMessageForPDF.From.ToString() + StringTable.Get(7736);
+                                                if (convertingMessage.From.ToString().Length > 0)
+                                                    fStringToAdd += StringTable.Get(7757) + convertingMessage.From.ToString() + StringTable.Get(7736);
                                             }
                                             catch
                                             {
@@ -747,8 +747,8 @@ namespace NorreRen
 
                                             try
                                             {
-                                                if (ConvertingMessageForPDF.To.ToString().Length > 0)
-                                                    fStringToAdd += StringTable.Get(7778) + ConvertingMessageForPDF.To.ToString() + StringTable.Get(7736);
+                                                if (convertingMessage.To.ToString().Length > 0)
+                                                    fStringToAdd += StringTable.Get(7778) + convertingMessage.To.ToString() + StringTable.Get(7736);
                                             }
                                             catch
                                             {
@@ -756,8 +756,8 @@ namespace NorreRen
 
                                             try
                                             {
-                                                if (ConvertingMessageForPDF.CC.Count > 0)
-                                                    fStringToAdd += StringTable.Get(7795) + ConvertingMessageForPDF.CC.ToString() + StringTable.Get(7736);
+                                                if (convertingMessage.CC.Count > 0)
+                                                    fStringToAdd += StringTable.Get(7795) + convertingMessage.CC.ToString() + StringTable.Get(7736);
                                             }
                                             catch
                                             {
@@ -765,8 +765,8 @@ namespace NorreRen
 
                                             try
                                             {
-                                                if (ConvertingMessageForPDF.Bcc.Count > 0)
-                                                    fStringToAdd += StringTable.Get(7812) + ConvertingMessageForPDF.Bcc.ToString() + StringTable.Get(7736);
+                                                if (convertingMessage.Bcc.Count > 0)
+                                                    fStringToAdd += StringTable.Get(7812) + convertingMessage.Bcc.ToString() + StringTable.Get(7736);
                                             }
                                             catch
                                             {
@@ -774,8 +774,8 @@ namespace NorreRen
 
                                             try
                                             {
-                                                if (ConvertingMessageForPDF.Subject.ToString().Length > 0)
-                                                    fStringToAdd += StringTable.Get(7831) + ConvertingMessageForPDF.Subject.ToString() + StringTable.Get(7736);
+                                                if (convertingMessage.Subject.ToString().Length > 0)
+                                                    fStringToAdd += StringTable.Get(7831) + convertingMessage.Subject.ToString() + StringTable.Get(7736);
                                             }
                                             catch
                                             {
@@ -786,12 +786,12 @@ namespace NorreRen
 
                                             // ---------------------------------------------
                                             fStringToAdd += StringTable.Get(7891);
-                                            fStringToAdd += Encoding.UTF8.GetString(strConvertingMessage);
+                                            fStringToAdd += Encoding.UTF8.GetString(messageInBytes);
                                             fStringToAdd += StringTable.Get(7896);
-                                            File.WriteAllBytes(strConvertingMessageForPDF, Encoding.UTF8.GetBytes(fStringToAdd));
+                                            File.WriteAllBytes(strConvertingMessage, Encoding.UTF8.GetBytes(fStringToAdd));
                                             string strFileName = string.Empty;
                                             string strFilePath = string.Empty;
-                                            strFileName = FileNameFromSubject(ConvertingMessageForPDF, messageIndexForResultFile);
+                                            strFileName = FileNameFromSubject(convertingMessage, messageIndexForResultFile);
                                             strFilePath = folderPath + StringTable.Get(5405) + strFileName + StringTable.Get(7937);
                                             if (File.Exists(strFilePath))
                                             {
@@ -821,7 +821,7 @@ namespace NorreRen
                                             var htmlToPdf = new HtmlToPdfConverter();
                                             try
                                             {
-                                                htmlToPdf.GeneratePdfFromFile(strConvertingMessageForPDF, null, strPdfSourcePath);
+                                                htmlToPdf.GeneratePdfFromFile(strConvertingMessage, null, strPdfSourcePath);
                                             }
                                             catch
                                             {
@@ -829,19 +829,19 @@ namespace NorreRen
 
                                             if (!File.Exists(strPdfSourcePath))
                                             {
-                                                string tmpfTempSave;
-                                                string tmpfTempSaveForPdf;
-                                                tmpfTempSave = Path.GetTempPath();
-                                                tmpfTempSaveForPdf = Path.GetTempPath();
-                                                tmpfTempSaveForPdf = tmpfTempSaveForPdf + StringTable.Get(7946) + StringTable.Get(7937);
-                                                tmpfTempSave = tmpfTempSave + StringTable.Get(7946) + StringTable.Get(7526);
-                                                if (File.Exists(strConvertingMessageForPDF))
-                                                    File.Copy(strConvertingMessageForPDF, tmpfTempSave, true);
-                                                htmlToPdf.GeneratePdfFromFile(tmpfTempSave, null, tmpfTempSaveForPdf);
-                                                if (File.Exists(tmpfTempSaveForPdf))
-                                                    File.Copy(tmpfTempSaveForPdf, strPdfSourcePath, true);
-                                                File.Delete(tmpfTempSave);
-                                                File.Delete(tmpfTempSaveForPdf);
+                                                string strTempHtmlPath;
+                                                string strTempPdfPath;
+                                                strTempHtmlPath = Path.GetTempPath();
+                                                strTempPdfPath = Path.GetTempPath();
+                                                strTempPdfPath = strTempPdfPath + StringTable.Get(7946) + StringTable.Get(7937);
+                                                strTempHtmlPath = strTempHtmlPath + StringTable.Get(7946) + StringTable.Get(7526);
+                                                if (File.Exists(strConvertingMessage))
+                                                    File.Copy(strConvertingMessage, strTempHtmlPath, true);
+                                                htmlToPdf.GeneratePdfFromFile(strTempHtmlPath, null, strTempPdfPath);
+                                                if (File.Exists(strTempPdfPath))
+                                                    File.Copy(strTempPdfPath, strPdfSourcePath, true);
+                                                File.Delete(strTempHtmlPath);
+                                                File.Delete(strTempPdfPath);
                                             }
 
                                             string destinationPdfFilePath = folderPath + StringTable.Get(5405) + StringTable.Get(7955) + StringTable.Get(7937);
@@ -863,11 +863,11 @@ namespace NorreRen
                                                     if (fileName != null)
                                                     {
                                                         oAtt.Save(folderPath + @"\" + AttachmentFileName(fileName));
-                                                        string File1 = folderPath + @"\" + AttachmentFileName(fileName);
-                                                        var fs = PdfFileSpecification.FileEmbedded(pdfWriter, File1, File1, null);
-                                                        pdfWriter.AddFileAttachment(File1, fs);
-                                                        if (File.Exists(File1))
-                                                            File.Delete(File1);
+                                                        string strAttachmentPath = folderPath + @"\" + AttachmentFileName(fileName);
+                                                        var fs = PdfFileSpecification.FileEmbedded(pdfWriter, strAttachmentPath, strAttachmentPath, null);
+                                                        pdfWriter.AddFileAttachment(strAttachmentPath, fs);
+                                                        if (File.Exists(strAttachmentPath))
+                                                            File.Delete(strAttachmentPath);
                                                     }
                                                 }
                                                 catch
@@ -889,8 +889,8 @@ namespace NorreRen
                                                     File.Delete(destinationPdfFilePath);
                                             }
 
-                                            if (File.Exists(strConvertingMessageForPDF))
-                                                File.Delete(strConvertingMessageForPDF);
+                                            if (File.Exists(strConvertingMessage))
+                                                File.Delete(strConvertingMessage);
                                         }
                                         catch
                                         {
@@ -1389,13 +1389,13 @@ namespace NorreRen
                                     {
                                         string strFileName = string.Empty;
                                         string strFilePath = string.Empty;
-                                        if (LotusGemDomino)
+                                        if (blCalendarFolder)
                                         {
                                             try
                                             {
-                                                strFilePath = GemDominoExportFile + StringTable.Get(5405) + StringTable.Get(8027) + messageIndexForResultFile.ToString() + StringTable.Get(8046);
+                                                strFilePath = strCalendarExportFolder + StringTable.Get(5405) + StringTable.Get(8027) + messageIndexForResultFile.ToString() + StringTable.Get(8046);
                                                 string strCalendarFilePath = string.Empty;
-                                                strCalendarFilePath = GemDominoExportFile + StringTable.Get(5405) + StringTable.Get(8055) + StringTable.Get(8046);
+                                                strCalendarFilePath = strCalendarExportFolder + StringTable.Get(5405) + StringTable.Get(8055) + StringTable.Get(8046);
                                                 var cs = (MapiCalendar)messageMapi.ToMapiMessageItem();
                                                 if (cs != null)
                                                 {
@@ -1452,17 +1452,17 @@ namespace NorreRen
                                     // for Lotus Notes database
                                     else if (iSavingType == 10)
                                     {
-                                        string TempPathForLotusNotes;
-                                        string StrFilePathForLotusNotes;
-                                        TempPathForLotusNotes = Path.GetTempPath();
-                                        StrFilePathForLotusNotes = TempPathForLotusNotes + StringTable.Get(8080) + messageIndexForResultFile.ToString() + StringTable.Get(7499);
-                                        msgResult.Save(StrFilePathForLotusNotes, SaveOptions.DefaultMsgUnicode);
+                                        string strTempFolder;
+                                        string strTempFilePath;
+                                        strTempFolder = Path.GetTempPath();
+                                        strTempFilePath = strTempFolder + StringTable.Get(8080) + messageIndexForResultFile.ToString() + StringTable.Get(7499);
+                                        msgResult.Save(strTempFilePath, SaveOptions.DefaultMsgUnicode);
                                         try
                                         {
-                                            var ConvertingMessageForLN = MailMessage.Load(StrFilePathForLotusNotes);
-                                            string TempPathForLotusNotesHtml = TempPathForLotusNotes + StringTable.Get(8080) + messageIndexForResultFile.ToString() + StringTable.Get(7526);
-                                            ConvertingMessageForLN.Save(TempPathForLotusNotesHtml, SaveOptions.DefaultHtml);
-                                            if (File.Exists(TempPathForLotusNotesHtml))
+                                            var convertingMessage = MailMessage.Load(strTempFilePath);
+                                            string strConvertingMessage = strTempFolder + StringTable.Get(8080) + messageIndexForResultFile.ToString() + StringTable.Get(7526);
+                                            convertingMessage.Save(strConvertingMessage, SaveOptions.DefaultHtml);
+                                            if (File.Exists(strConvertingMessage))
                                             {
                                                 if (folderInfo.ContainerClass == StringTable.Get(18))
                                                 {
@@ -1470,9 +1470,9 @@ namespace NorreRen
                                                     {
                                                         if (ldb_ExportDatabase == null)
                                                         {
-                                                            NotesDatabase oDatabase_DbMailFile = nd_ExportSession.GetDatabase("", StringTable.Get(8087), true);
-                                                            string strOpenDb = lotus_TemplateName;
-                                                            ldb_ExportDatabase = oDatabase_DbMailFile.CreateFromTemplate("", strOpenDb, true, 0);
+                                                            NotesDatabase oTemplateDatabase = nd_ExportSession.GetDatabase("", StringTable.Get(8087), true);
+                                                            string strOpenDb = lotus_ContactsDatabaseName;
+                                                            ldb_ExportDatabase = oTemplateDatabase.CreateFromTemplate("", strOpenDb, true, 0);
                                                             ldb_ExportDatabase.GrantAccess(StringTable.Get(6866), ACLLEVEL.ACLLEVEL_READER);
                                                         }
                                                     }
@@ -1494,23 +1494,23 @@ namespace NorreRen
                                                             {
                                                                 oDocBase.ReplaceItemValue(StringTable.Get(8277), contactMapiMessage.NameInfo.DisplayName);
                                                                 var lastnameSplit2 = oDocBase.ReplaceItemValue(StringTable.Get(8294), contactMapiMessage.NameInfo.DisplayName);
-                                                                var showDisplayNameArray = contactMapiMessage.NameInfo.DisplayName.Trim();
+                                                                var displayName = contactMapiMessage.NameInfo.DisplayName.Trim();
                                                                 var strSplitter = new char[1] { ' ' };
-                                                                var showDisplayNameArray2 = showDisplayNameArray.Split(strSplitter);
-                                                                var firstnameSplit = contactMapiMessage.NameInfo.GivenName;
-                                                                if (firstnameSplit.Trim() == string.Empty && contactMapiMessage.NameInfo.DisplayName.Trim() != string.Empty)
+                                                                var displayNameParts = displayName.Split(strSplitter);
+                                                                var firstName = contactMapiMessage.NameInfo.GivenName;
+                                                                if (firstName.Trim() == string.Empty && contactMapiMessage.NameInfo.DisplayName.Trim() != string.Empty)
                                                                 {
                                                                     var displayNameArray = contactMapiMessage.NameInfo.DisplayName.Trim();
                                                                     strSplitter = new char[1] { ' ' };
-                                                                    firstnameSplit = displayNameArray.Split(strSplitter)[0];
+                                                                    firstName = displayNameArray.Split(strSplitter)[0];
                                                                 }
 
-                                                                var nameStringFirst2 = oDocBase.ReplaceItemValue(StringTable.Get(8317), firstnameSplit);
+                                                                var nameStringFirst2 = oDocBase.ReplaceItemValue(StringTable.Get(8317), firstName);
                                                                 oDocBase.ReplaceItemValue(StringTable.Get(8336), contactMapiMessage.NameInfo.MiddleName);
-                                                                var lastnameSplit = contactMapiMessage.NameInfo.Surname;
-                                                                if (lastnameSplit.Trim() == string.Empty && showDisplayNameArray2.Length > 1)
-                                                                    lastnameSplit = showDisplayNameArray2[1].Trim();
-                                                                var nameStringLast = oDocBase.ReplaceItemValue(StringTable.Get(8363), lastnameSplit);
+                                                                var lastName = contactMapiMessage.NameInfo.Surname;
+                                                                if (lastName.Trim() == string.Empty && displayNameParts.Length > 1)
+                                                                    lastName = displayNameParts[1].Trim();
+                                                                var nameStringLast = oDocBase.ReplaceItemValue(StringTable.Get(8363), lastName);
                                                             }
                                                             catch
                                                             {
@@ -1701,11 +1701,11 @@ namespace NorreRen
 
                                                         try
                                                         {
-                                                            var famTime = System.Convert.ToDateTime(cs.StartDate);
-                                                            var nItemStart = doc.ReplaceItemValue(StringTable.Get(8857), famTime);
-                                                            var nItemBegin = doc.ReplaceItemValue(StringTable.Get(312), famTime);
-                                                            doc.ReplaceItemValue(StringTable.Get(8884), famTime);
-                                                            var nItemDate = doc.ReplaceItemValue(StringTable.Get(8917), famTime);
+                                                            var startTime = System.Convert.ToDateTime(cs.StartDate);
+                                                            var nItemStart = doc.ReplaceItemValue(StringTable.Get(8857), startTime);
+                                                            var nItemBegin = doc.ReplaceItemValue(StringTable.Get(312), startTime);
+                                                            doc.ReplaceItemValue(StringTable.Get(8884), startTime);
+                                                            var nItemDate = doc.ReplaceItemValue(StringTable.Get(8917), startTime);
                                                         }
                                                         catch
                                                         {
@@ -1713,8 +1713,8 @@ namespace NorreRen
 
                                                         try
                                                         {
-                                                            var fourTime = System.Convert.ToDateTime(cs.EndDate);
-                                                            var nItemEnd = doc.ReplaceItemValue(StringTable.Get(8938), fourTime);
+                                                            var endTime = System.Convert.ToDateTime(cs.EndDate);
+                                                            var nItemEnd = doc.ReplaceItemValue(StringTable.Get(8938), endTime);
                                                         }
                                                         catch
                                                         {
@@ -1798,7 +1798,7 @@ namespace NorreRen
                                                         var oStream = nd_ExportSession.CreateStream();
                                                         if (messageMapi.BodyHtml.Length == 0)
                                                         {
-                                                            byte[] messageInBytes = File.ReadAllBytes(TempPathForLotusNotesHtml);
+                                                            byte[] messageInBytes = File.ReadAllBytes(strConvertingMessage);
                                                             string result = Encoding.UTF8.GetString(messageInBytes);
                                                             int intBytes22 = oStream.WriteText(result, EOL_TYPE.EOL_NONE);
                                                         }
@@ -1843,7 +1843,7 @@ namespace NorreRen
 
                                                         try
                                                         {
-                                                            var nItemFrom = doc.ReplaceItemValue(StringTable.Get(9151), ConvertingMessageForLN.From.ToString());
+                                                            var nItemFrom = doc.ReplaceItemValue(StringTable.Get(9151), convertingMessage.From.ToString());
                                                         }
                                                         catch
                                                         {
@@ -1871,14 +1871,14 @@ namespace NorreRen
                                                         }
 
                                                         fileStrlist.Clear();
-                                                        var MapiAttachcount = mapiAttachColl.GetEnumerator();
-                                                        while (MapiAttachcount.MoveNext())
+                                                        var attachmentEnumerator = mapiAttachColl.GetEnumerator();
+                                                        while (attachmentEnumerator.MoveNext())
                                                         {
-                                                            var Aattachment = MapiAttachcount.Current;
+                                                            var attachment = attachmentEnumerator.Current;
                                                             try
                                                             {
-                                                                var filestr = attachmentDir + AttachmentFileName(Aattachment.LongFileName);
-                                                                Aattachment.Save(filestr);
+                                                                var filestr = attachmentDir + AttachmentFileName(attachment.LongFileName);
+                                                                attachment.Save(filestr);
                                                                 int noAttachment = fileStrlist.Add(filestr);
                                                                 var nEmbedObject2 = rtItem.EmbedObject(EMBED_TYPE.EMBED_ATTACHMENT, "", filestr, StringTable.Get(9181));
                                                             }
@@ -1914,8 +1914,8 @@ namespace NorreRen
                                                     }
                                                 }
 
-                                                File.Delete(TempPathForLotusNotesHtml);
-                                                File.Delete(StrFilePathForLotusNotes);
+                                                File.Delete(strConvertingMessage);
+                                                File.Delete(strTempFilePath);
                                             }
                                         }
                                         catch
