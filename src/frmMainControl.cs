@@ -331,8 +331,7 @@ namespace NorreRen
                 // create the folder on disk for file results
                 else
                 {
-                    string strFolderPathNew = strFolderTechnicalName;
-                    folderPath += @"\" + strFolderPathNew;
+                    folderPath += @"\" + strFolderTechnicalName;
                     if (blRecordFolder)
                     {
                         try
@@ -829,12 +828,8 @@ namespace NorreRen
 
                                             if (!File.Exists(strPdfSourcePath))
                                             {
-                                                string strTempHtmlPath;
-                                                string strTempPdfPath;
-                                                strTempHtmlPath = Path.GetTempPath();
-                                                strTempPdfPath = Path.GetTempPath();
-                                                strTempPdfPath = strTempPdfPath + StringTable.Get(7946) + StringTable.Get(7937);
-                                                strTempHtmlPath = strTempHtmlPath + StringTable.Get(7946) + StringTable.Get(7526);
+                                                string strTempPdfPath = Path.GetTempPath() + StringTable.Get(7946) + StringTable.Get(7937);
+                                                string strTempHtmlPath = Path.GetTempPath() + StringTable.Get(7946) + StringTable.Get(7526);
                                                 if (File.Exists(strConvertingMessage))
                                                     File.Copy(strConvertingMessage, strTempHtmlPath, true);
                                                 htmlToPdf.GeneratePdfFromFile(strTempHtmlPath, null, strTempPdfPath);
@@ -926,14 +921,13 @@ namespace NorreRen
                                                 string temporaryPath = folderPath + StringTable.Get(7966);
                                                 if (!Directory.Exists(temporaryPath))
                                                 {
-                                                    DirectoryInfo attachmentFolder = Directory.CreateDirectory(temporaryPath);
+                                                    Directory.CreateDirectory(temporaryPath);
                                                 }
 
                                                 temporaryPath2 = temporaryPath + StringTable.Get(5405) + fileName;
                                                 if (File.Exists(temporaryPath2))
                                                 {
-                                                    string addNum = messageIndexForResultFile.ToString() + StringTable.Get(6644) + fileName;
-                                                    fileName = addNum;
+                                                    fileName = messageIndexForResultFile.ToString() + StringTable.Get(6644) + fileName;
                                                     temporaryPath2 = temporaryPath + StringTable.Get(5405) + fileName;
                                                 }
 
@@ -1090,14 +1084,13 @@ namespace NorreRen
                                                 string temporaryPath = folderPath + StringTable.Get(7966);
                                                 if (!Directory.Exists(temporaryPath))
                                                 {
-                                                    DirectoryInfo attachmentFolder = Directory.CreateDirectory(temporaryPath);
+                                                    Directory.CreateDirectory(temporaryPath);
                                                 }
 
                                                 temporaryPath2 = temporaryPath + StringTable.Get(5405) + fileName;
                                                 if (File.Exists(temporaryPath2))
                                                 {
-                                                    string addNum = messageIndexForResultFile.ToString() + StringTable.Get(6644) + fileName;
-                                                    fileName = addNum;
+                                                    fileName = messageIndexForResultFile.ToString() + StringTable.Get(6644) + fileName;
                                                     temporaryPath2 = temporaryPath + StringTable.Get(5405) + fileName;
                                                 }
 
@@ -1214,7 +1207,7 @@ namespace NorreRen
                                             else
                                                 // if the file can't be created, use a simpler name
                                                 strFilePath = folderPath + StringTable.Get(5405) + messageIndexForResultFile.ToString() + StringTable.Get(8009);
-                                            int resalt = oUseOfficeConverter.ConvertFile(strConvertingMessage, strFilePath, eDirection.HTML_to_DOC);
+                                            oUseOfficeConverter.ConvertFile(strConvertingMessage, strFilePath, eDirection.HTML_to_DOC);
                                             if (File.Exists(strConvertingMessage))
                                                 File.Delete(strConvertingMessage);
                                         }
@@ -1252,14 +1245,13 @@ namespace NorreRen
                                                 string temporaryPath = folderPath + StringTable.Get(7966);
                                                 if (!Directory.Exists(temporaryPath))
                                                 {
-                                                    DirectoryInfo attachmentFolder = Directory.CreateDirectory(temporaryPath);
+                                                    Directory.CreateDirectory(temporaryPath);
                                                 }
 
                                                 temporaryPath2 = temporaryPath + StringTable.Get(5405) + fileName;
                                                 if (File.Exists(temporaryPath2))
                                                 {
-                                                    string addNum = messageIndexForResultFile.ToString() + StringTable.Get(6644) + fileName;
-                                                    fileName = addNum;
+                                                    fileName = messageIndexForResultFile.ToString() + StringTable.Get(6644) + fileName;
                                                     temporaryPath2 = temporaryPath + StringTable.Get(5405) + fileName;
                                                 }
 
@@ -1376,7 +1368,7 @@ namespace NorreRen
                                             else
                                                 // if the file can't be created, use a simpler name
                                                 strFilePath = folderPath + StringTable.Get(5405) + messageIndexForResultFile.ToString() + StringTable.Get(8018);
-                                            int resalt = oUseOfficeConverter.ConvertFile(strConvertingMessage, strFilePath, eDirection.HTML_to_DOCX);
+                                            oUseOfficeConverter.ConvertFile(strConvertingMessage, strFilePath, eDirection.HTML_to_DOCX);
                                             if (File.Exists(strConvertingMessage))
                                                 File.Delete(strConvertingMessage);
                                         }
@@ -1444,18 +1436,15 @@ namespace NorreRen
                                                 // if the file can't be created, use a simpler name
                                                 strFilePath = folderPath + StringTable.Get(5405) + messageIndexForResultFile.ToString() + StringTable.Get(7925);
                                             msgResult.Save(strFilePath, SaveOptions.DefaultEml);
-                                            var lastModDate = msgResult.Date;
-                                            File.SetLastWriteTime(strFilePath, lastModDate);
+                                            File.SetLastWriteTime(strFilePath, msgResult.Date);
                                         }
                                     }
 
                                     // for Lotus Notes database
                                     else if (iSavingType == 10)
                                     {
-                                        string strTempFolder;
-                                        string strTempFilePath;
-                                        strTempFolder = Path.GetTempPath();
-                                        strTempFilePath = strTempFolder + StringTable.Get(8080) + messageIndexForResultFile.ToString() + StringTable.Get(7499);
+                                        string strTempFolder = Path.GetTempPath();
+                                        string strTempFilePath = strTempFolder + StringTable.Get(8080) + messageIndexForResultFile.ToString() + StringTable.Get(7499);
                                         msgResult.Save(strTempFilePath, SaveOptions.DefaultMsgUnicode);
                                         try
                                         {
@@ -1471,15 +1460,13 @@ namespace NorreRen
                                                         if (ldb_ExportDatabase == null)
                                                         {
                                                             NotesDatabase oTemplateDatabase = nd_ExportSession.GetDatabase("", StringTable.Get(8087), true);
-                                                            string strOpenDb = lotus_ContactsDatabaseName;
-                                                            ldb_ExportDatabase = oTemplateDatabase.CreateFromTemplate("", strOpenDb, true, 0);
+                                                            ldb_ExportDatabase = oTemplateDatabase.CreateFromTemplate("", lotus_ContactsDatabaseName, true, 0);
                                                             ldb_ExportDatabase.GrantAccess(StringTable.Get(6866), ACLLEVEL.ACLLEVEL_READER);
                                                         }
                                                     }
                                                     catch
                                                     {
-                                                        var strCreateDatabaseForExportResult = StringTable.Get(8112);
-                                                        TopMostMessageBox.Show(strCreateDatabaseForExportResult, strMessageBoxCaption, MessageBoxButtons.OK);
+                                                        TopMostMessageBox.Show(StringTable.Get(8112), strMessageBoxCaption, MessageBoxButtons.OK);
                                                     }
 
                                                     try
@@ -1493,24 +1480,22 @@ namespace NorreRen
                                                             try
                                                             {
                                                                 oDocBase.ReplaceItemValue(StringTable.Get(8277), contactMapiMessage.NameInfo.DisplayName);
-                                                                var lastnameSplit2 = oDocBase.ReplaceItemValue(StringTable.Get(8294), contactMapiMessage.NameInfo.DisplayName);
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8294), contactMapiMessage.NameInfo.DisplayName);
                                                                 var displayName = contactMapiMessage.NameInfo.DisplayName.Trim();
                                                                 var strSplitter = new char[1] { ' ' };
                                                                 var displayNameParts = displayName.Split(strSplitter);
                                                                 var firstName = contactMapiMessage.NameInfo.GivenName;
                                                                 if (firstName.Trim() == string.Empty && contactMapiMessage.NameInfo.DisplayName.Trim() != string.Empty)
                                                                 {
-                                                                    var displayNameArray = contactMapiMessage.NameInfo.DisplayName.Trim();
-                                                                    strSplitter = new char[1] { ' ' };
-                                                                    firstName = displayNameArray.Split(strSplitter)[0];
+                                                                    firstName = contactMapiMessage.NameInfo.DisplayName.Trim().Split(strSplitter)[0];
                                                                 }
 
-                                                                var nameStringFirst2 = oDocBase.ReplaceItemValue(StringTable.Get(8317), firstName);
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8317), firstName);
                                                                 oDocBase.ReplaceItemValue(StringTable.Get(8336), contactMapiMessage.NameInfo.MiddleName);
                                                                 var lastName = contactMapiMessage.NameInfo.Surname;
                                                                 if (lastName.Trim() == string.Empty && displayNameParts.Length > 1)
                                                                     lastName = displayNameParts[1].Trim();
-                                                                var nameStringLast = oDocBase.ReplaceItemValue(StringTable.Get(8363), lastName);
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8363), lastName);
                                                             }
                                                             catch
                                                             {
@@ -1518,7 +1503,7 @@ namespace NorreRen
 
                                                             try
                                                             {
-                                                                var nameStringMobile = oDocBase.ReplaceItemValue(StringTable.Get(8380), contactMapiMessage.Telephones.MobileTelephoneNumber);
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8380), contactMapiMessage.Telephones.MobileTelephoneNumber);
                                                             }
                                                             catch
                                                             {
@@ -1542,7 +1527,7 @@ namespace NorreRen
 
                                                             try
                                                             {
-                                                                var nameStringPosition = oDocBase.ReplaceItemValue(StringTable.Get(8455), contactMapiMessage.ProfessionalInfo.Title);
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8455), contactMapiMessage.ProfessionalInfo.Title);
                                                             }
                                                             catch
                                                             {
@@ -1550,7 +1535,7 @@ namespace NorreRen
 
                                                             try
                                                             {
-                                                                var nameStringCompany = oDocBase.ReplaceItemValue(StringTable.Get(8466), contactMapiMessage.ProfessionalInfo.CompanyName);
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8466), contactMapiMessage.ProfessionalInfo.CompanyName);
                                                             }
                                                             catch
                                                             {
@@ -1558,7 +1543,7 @@ namespace NorreRen
 
                                                             try
                                                             {
-                                                                var nameStringWorkCountry = oDocBase.ReplaceItemValue(StringTable.Get(8489), contactMapiMessage.PhysicalAddresses.WorkAddress.Country);
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8489), contactMapiMessage.PhysicalAddresses.WorkAddress.Country);
                                                             }
                                                             catch
                                                             {
@@ -1566,7 +1551,7 @@ namespace NorreRen
 
                                                             try
                                                             {
-                                                                var nameStringPostcode = oDocBase.ReplaceItemValue(StringTable.Get(8516), contactMapiMessage.PhysicalAddresses.WorkAddress.PostalCode);
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8516), contactMapiMessage.PhysicalAddresses.WorkAddress.PostalCode);
                                                             }
                                                             catch
                                                             {
@@ -1590,7 +1575,7 @@ namespace NorreRen
 
                                                             try
                                                             {
-                                                                var nameStringWorkFax = oDocBase.ReplaceItemValue(StringTable.Get(8597), contactMapiMessage.ElectronicAddresses.BusinessFax.FaxNumber);
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8597), contactMapiMessage.ElectronicAddresses.BusinessFax.FaxNumber);
                                                             }
                                                             catch
                                                             {
@@ -1614,7 +1599,7 @@ namespace NorreRen
 
                                                             try
                                                             {
-                                                                var nameStringHomeCity = oDocBase.ReplaceItemValue(StringTable.Get(8659), contactMapiMessage.PhysicalAddresses.HomeAddress.City);
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8659), contactMapiMessage.PhysicalAddresses.HomeAddress.City);
                                                             }
                                                             catch
                                                             {
@@ -1622,7 +1607,7 @@ namespace NorreRen
 
                                                             try
                                                             {
-                                                                var nameStringHomeCountry = oDocBase.ReplaceItemValue(StringTable.Get(8668), contactMapiMessage.PhysicalAddresses.HomeAddress.Country);
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8668), contactMapiMessage.PhysicalAddresses.HomeAddress.Country);
                                                             }
                                                             catch
                                                             {
@@ -1638,7 +1623,7 @@ namespace NorreRen
 
                                                             try
                                                             {
-                                                                var nameStringHomeState = oDocBase.ReplaceItemValue(StringTable.Get(8690), contactMapiMessage.PhysicalAddresses.HomeAddress.StateOrProvince);
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8690), contactMapiMessage.PhysicalAddresses.HomeAddress.StateOrProvince);
                                                             }
                                                             catch
                                                             {
@@ -1646,7 +1631,7 @@ namespace NorreRen
 
                                                             try
                                                             {
-                                                                var nameStringHomeStreet = oDocBase.ReplaceItemValue(StringTable.Get(8701), contactMapiMessage.PhysicalAddresses.HomeAddress.Street);
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8701), contactMapiMessage.PhysicalAddresses.HomeAddress.Street);
                                                             }
                                                             catch
                                                             {
@@ -1654,7 +1639,7 @@ namespace NorreRen
 
                                                             try
                                                             {
-                                                                var nameStringHomeFax = oDocBase.ReplaceItemValue(StringTable.Get(8728), contactMapiMessage.ElectronicAddresses.HomeFax.FaxNumber);
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8728), contactMapiMessage.ElectronicAddresses.HomeFax.FaxNumber);
                                                             }
                                                             catch
                                                             {
@@ -1662,7 +1647,7 @@ namespace NorreRen
 
                                                             try
                                                             {
-                                                                var nameStringHomePhone = oDocBase.ReplaceItemValue(StringTable.Get(8765), contactMapiMessage.Telephones.HomeTelephoneNumber);
+                                                                oDocBase.ReplaceItemValue(StringTable.Get(8765), contactMapiMessage.Telephones.HomeTelephoneNumber);
                                                             }
                                                             catch
                                                             {
@@ -1676,7 +1661,7 @@ namespace NorreRen
                                                             {
                                                             }
 
-                                                            bool bCreated = oDocBase.Save(true, true, false);
+                                                            oDocBase.Save(true, true, false);
                                                             oDocBase.PutInFolder(strCurrentFolder, true);
                                                         }
                                                     }
@@ -1701,11 +1686,11 @@ namespace NorreRen
 
                                                         try
                                                         {
-                                                            var startTime = System.Convert.ToDateTime(cs.StartDate);
-                                                            var nItemStart = doc.ReplaceItemValue(StringTable.Get(8857), startTime);
-                                                            var nItemBegin = doc.ReplaceItemValue(StringTable.Get(312), startTime);
+                                                            var startTime = cs.StartDate;
+                                                            doc.ReplaceItemValue(StringTable.Get(8857), startTime);
+                                                            doc.ReplaceItemValue(StringTable.Get(312), startTime);
                                                             doc.ReplaceItemValue(StringTable.Get(8884), startTime);
-                                                            var nItemDate = doc.ReplaceItemValue(StringTable.Get(8917), startTime);
+                                                            doc.ReplaceItemValue(StringTable.Get(8917), startTime);
                                                         }
                                                         catch
                                                         {
@@ -1713,8 +1698,8 @@ namespace NorreRen
 
                                                         try
                                                         {
-                                                            var endTime = System.Convert.ToDateTime(cs.EndDate);
-                                                            var nItemEnd = doc.ReplaceItemValue(StringTable.Get(8938), endTime);
+                                                            var endTime = cs.EndDate;
+                                                            doc.ReplaceItemValue(StringTable.Get(8938), endTime);
                                                         }
                                                         catch
                                                         {
@@ -1722,7 +1707,7 @@ namespace NorreRen
 
                                                         try
                                                         {
-                                                            var nItemSubject = doc.ReplaceItemValue(StringTable.Get(367), cs.Subject);
+                                                            doc.ReplaceItemValue(StringTable.Get(367), cs.Subject);
                                                         }
                                                         catch
                                                         {
@@ -1738,7 +1723,7 @@ namespace NorreRen
 
                                                         try
                                                         {
-                                                            var nItemSendTo = doc.ReplaceItemValue(StringTable.Get(8978), StringTable.Get(635));
+                                                            doc.ReplaceItemValue(StringTable.Get(8978), StringTable.Get(635));
                                                         }
                                                         catch
                                                         {
@@ -1746,7 +1731,7 @@ namespace NorreRen
 
                                                         try
                                                         {
-                                                            var nItemPrincipal = doc.ReplaceItemValue(StringTable.Get(9005), StringTable.Get(635));
+                                                            doc.ReplaceItemValue(StringTable.Get(9005), StringTable.Get(635));
                                                         }
                                                         catch
                                                         {
@@ -1754,13 +1739,13 @@ namespace NorreRen
 
                                                         try
                                                         {
-                                                            var nItemBody = doc.ReplaceItemValue(StringTable.Get(9028), cs.Body);
+                                                            doc.ReplaceItemValue(StringTable.Get(9028), cs.Body);
                                                         }
                                                         catch
                                                         {
                                                         }
 
-                                                        bool bCreated = doc.ComputeWithForm(true, false);
+                                                        doc.ComputeWithForm(true, false);
                                                         doc.Save(true, false, false);
                                                         doc.PutInFolder(strCurrentFolder, true);
                                                         doc = null;
@@ -1775,11 +1760,11 @@ namespace NorreRen
                                                     {
                                                         var mapiAttachColl = pst.ExtractAttachments(messageInfo);
                                                         var alternatives = msgResult.LinkedResources;
-                                                        var fileStrlist = new System.Collections.ArrayList();
-                                                        string attachmentDir = System.IO.Path.GetTempPath() + StringTable.Get(9037);
+                                                        var fileStrlist = new ArrayList();
+                                                        string attachmentDir = Path.GetTempPath() + StringTable.Get(9037);
                                                         if (!Directory.Exists(attachmentDir))
                                                         {
-                                                            DirectoryInfo attachmentFolder = Directory.CreateDirectory(attachmentDir);
+                                                            Directory.CreateDirectory(attachmentDir);
                                                         }
 
                                                         foreach (var al in alternatives)
@@ -1800,18 +1785,18 @@ namespace NorreRen
                                                         {
                                                             byte[] messageInBytes = File.ReadAllBytes(strConvertingMessage);
                                                             string result = Encoding.UTF8.GetString(messageInBytes);
-                                                            int intBytes22 = oStream.WriteText(result, EOL_TYPE.EOL_NONE);
+                                                            oStream.WriteText(result, EOL_TYPE.EOL_NONE);
                                                         }
                                                         else
                                                         {
-                                                            int BytesWritten = oStream.WriteText(messageMapi.BodyHtml, EOL_TYPE.EOL_NONE);
+                                                            oStream.WriteText(messageMapi.BodyHtml, EOL_TYPE.EOL_NONE);
                                                         }
 
                                                         doc.CreateMIMEEntity(StringTable.Get(9028)).SetContentFromText(oStream, StringTable.Get(9046), MIME_ENCODING.ENC_IDENTITY_8BIT);
                                                         doc.ReplaceItemValue(StringTable.Get(8246), StringTable.Get(9093));
                                                         try
                                                         {
-                                                            var nItemSubject = doc.ReplaceItemValue(StringTable.Get(367), messageMapi.Subject);
+                                                            doc.ReplaceItemValue(StringTable.Get(367), messageMapi.Subject);
                                                         }
                                                         catch
                                                         {
@@ -1827,7 +1812,7 @@ namespace NorreRen
 
                                                         try
                                                         {
-                                                            var nItemCC = doc.ReplaceItemValue(StringTable.Get(9115), messageMapi.DisplayCc);
+                                                            doc.ReplaceItemValue(StringTable.Get(9115), messageMapi.DisplayCc);
                                                         }
                                                         catch
                                                         {
@@ -1835,7 +1820,7 @@ namespace NorreRen
 
                                                         try
                                                         {
-                                                            var nItemBB = doc.ReplaceItemValue(StringTable.Get(9128), messageMapi.DisplayBcc);
+                                                            doc.ReplaceItemValue(StringTable.Get(9128), messageMapi.DisplayBcc);
                                                         }
                                                         catch
                                                         {
@@ -1843,7 +1828,7 @@ namespace NorreRen
 
                                                         try
                                                         {
-                                                            var nItemFrom = doc.ReplaceItemValue(StringTable.Get(9151), convertingMessage.From.ToString());
+                                                            doc.ReplaceItemValue(StringTable.Get(9151), convertingMessage.From.ToString());
                                                         }
                                                         catch
                                                         {
@@ -1862,7 +1847,7 @@ namespace NorreRen
                                                         {
                                                             try
                                                             {
-                                                                var nEmbedObject2 = rtItem.EmbedObject(EMBED_TYPE.EMBED_ATTACHMENT, "", file, StringTable.Get(9181));
+                                                                rtItem.EmbedObject(EMBED_TYPE.EMBED_ATTACHMENT, "", file, StringTable.Get(9181));
                                                                 File.Delete(file);
                                                             }
                                                             catch
@@ -1879,15 +1864,15 @@ namespace NorreRen
                                                             {
                                                                 var filestr = attachmentDir + AttachmentFileName(attachment.LongFileName);
                                                                 attachment.Save(filestr);
-                                                                int noAttachment = fileStrlist.Add(filestr);
-                                                                var nEmbedObject2 = rtItem.EmbedObject(EMBED_TYPE.EMBED_ATTACHMENT, "", filestr, StringTable.Get(9181));
+                                                                fileStrlist.Add(filestr);
+                                                                rtItem.EmbedObject(EMBED_TYPE.EMBED_ATTACHMENT, "", filestr, StringTable.Get(9181));
                                                             }
                                                             catch
                                                             {
                                                             }
                                                         }
 
-                                                        bool bCreated = doc.Save(true, true, false);
+                                                        doc.Save(true, true, false);
                                                         doc.PutInFolder(strCurrentFolder, true);
                                                         foreach (string file in fileStrlist)
                                                         {
